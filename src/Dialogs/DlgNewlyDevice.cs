@@ -1,0 +1,197 @@
+using garnoTra.BLL;
+using garnoTra.Controls;
+using garnoTra.Protocol;
+using garnoTra.Properties;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace garnoTra.Dialogs
+{
+	/// <summary>
+	/// Lists newly connected ports that have a device configuration. On OK, the caller's list is
+	/// cut down to the ticked ones.
+	/// </summary>
+	public class DlgNewlyDevice : Form
+	{
+		private List<JSHIDPort> m_lstPorts;
+
+		private IContainer components;
+
+		private Button btnOK;
+
+		private Button btnCancel;
+
+		private Button btnDetails;
+
+		private MyCheckListBox checkedListBox1;
+
+		public DlgNewlyDevice()
+		{
+			InitializeComponent();
+			Text = Resources.DlgNewlyDeviceText;
+		}
+
+		/// <summary>
+		/// The list is kept by reference, so btnOK_Click rewrites the caller's own list.
+		/// </summary>
+		public DlgNewlyDevice(List<JSHIDPort> lstPorts)
+		{
+			m_lstPorts = lstPorts;
+			InitializeComponent();
+			Text = Resources.DlgNewlyDeviceText;
+		}
+
+		private void Bind()
+		{
+			checkedListBox1.Items.Clear();
+			foreach (JSHIDPort item in m_lstPorts)
+			{
+				// Looked up first by the garnoTra.Device name, then in the device folder under the
+				// startup path. Ports with neither are not listed.
+				DeviceConfig deviceConfig = DeviceConfig.FromFile("garnoTra.Device." + item.DeviceName + ".xml");
+				if (deviceConfig == null)
+				{
+					deviceConfig = DeviceConfig.FromFile(Application.StartupPath + "\\device\\" + item.DeviceName + ".xml");
+				}
+				if (deviceConfig != null)
+				{
+					checkedListBox1.Items.Add(item);
+					// Every listed device starts ticked.
+					checkedListBox1.SetItemChecked(checkedListBox1.Items.Count - 1, value: true);
+				}
+			}
+			if (m_lstPorts.Count > 0)
+			{
+				if (checkedListBox1.Items.Count > 0)
+				{
+					checkedListBox1.SelectedIndex = 0;
+				}
+				else
+				{
+					checkedListBox1.SelectedIndex = -1;
+				}
+			}
+			else
+			{
+				checkedListBox1.SelectedIndex = -1;
+			}
+		}
+
+		private void DlgNewlyDevice_Load(object sender, EventArgs e)
+		{
+			Bind();
+		}
+
+		private void btnDetails_Click(object sender, EventArgs e)
+		{
+			JSHIDPort jSHIDPort = checkedListBox1.SelectedItem as JSHIDPort;
+			if (jSHIDPort == null)
+			{
+				return;
+			}
+			DlgDeviceInfo dlgDeviceInfo = new DlgDeviceInfo();
+			dlgDeviceInfo.SerialNumber = jSHIDPort.SerialNumber;
+			dlgDeviceInfo.Description = jSHIDPort.DeviceDesc;
+			DeviceConfig deviceConfig = DeviceConfig.FromFile("garnoTra.Device." + jSHIDPort.DeviceName + ".xml");
+			if (deviceConfig == null)
+			{
+				deviceConfig = DeviceConfig.FromFile(Application.StartupPath + "\\device\\" + jSHIDPort.DeviceName + ".xml");
+				if (deviceConfig == null)
+				{
+					// No details are shown without a configuration.
+					return;
+				}
+				// The picture is taken from wherever the configuration was found.
+				dlgDeviceInfo.PictureName = Application.StartupPath + "\\device\\" + deviceConfig.PicPath;
+			}
+			else
+			{
+				dlgDeviceInfo.PictureNameByRes = "garnoTra.Device." + deviceConfig.PicPath;
+			}
+			dlgDeviceInfo.DeviceName = deviceConfig.Name;
+			// Replaces the port's own description set above.
+			dlgDeviceInfo.Description = deviceConfig.Description;
+			dlgDeviceInfo.ShowDialog(this);
+		}
+
+		private void checkedListBox1_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			btnDetails.Enabled = !(checkedListBox1.SelectedIndex == -1);
+		}
+
+		private void checkedListBox1_ItemCheck(object sender, ItemCheckEventArgs e)
+		{
+		}
+
+		private void btnOK_Click(object sender, EventArgs e)
+		{
+			// With nothing ticked, the caller's list is left as it was.
+			if (checkedListBox1.CheckedItems.Count != 0)
+			{
+				m_lstPorts.Clear();
+				foreach (JSHIDPort checkedItem in checkedListBox1.CheckedItems)
+				{
+					m_lstPorts.Add(checkedItem);
+				}
+				base.DialogResult = DialogResult.OK;
+			}
+		}
+
+		private void checkedListBox1_MouseClick(object sender, MouseEventArgs e)
+		{
+			btnOK.Enabled = (checkedListBox1.CheckedItems.Count != 0);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && components != null)
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			ComponentResourceManager resources = new ComponentResourceManager(typeof(DlgNewlyDevice));
+			btnOK = new Button();
+			btnCancel = new Button();
+			btnDetails = new Button();
+			checkedListBox1 = new MyCheckListBox();
+			SuspendLayout();
+			btnOK.DialogResult = DialogResult.OK;
+			resources.ApplyResources(btnOK, "btnOK");
+			btnOK.Name = "btnOK";
+			btnOK.UseVisualStyleBackColor = true;
+			btnOK.Click += new EventHandler(btnOK_Click);
+			btnCancel.DialogResult = DialogResult.Cancel;
+			resources.ApplyResources(btnCancel, "btnCancel");
+			btnCancel.Name = "btnCancel";
+			btnCancel.UseVisualStyleBackColor = true;
+			resources.ApplyResources(btnDetails, "btnDetails");
+			btnDetails.Name = "btnDetails";
+			btnDetails.UseVisualStyleBackColor = true;
+			btnDetails.Click += new EventHandler(btnDetails_Click);
+			checkedListBox1.FormattingEnabled = true;
+			resources.ApplyResources(checkedListBox1, "checkedListBox1");
+			checkedListBox1.Name = "checkedListBox1";
+			AcceptButton = btnOK;
+			resources.ApplyResources(this, "$this");
+			base.AutoScaleMode = AutoScaleMode.Font;
+			CancelButton = btnCancel;
+			base.Controls.Add(checkedListBox1);
+			base.Controls.Add(btnDetails);
+			base.Controls.Add(btnCancel);
+			base.Controls.Add(btnOK);
+			base.FormBorderStyle = FormBorderStyle.FixedDialog;
+			base.MaximizeBox = false;
+			base.MinimizeBox = false;
+			base.Name = "DlgNewlyDevice";
+			base.Load += new EventHandler(DlgNewlyDevice_Load);
+			ResumeLayout(false);
+		}
+	}
+}
