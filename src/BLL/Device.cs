@@ -135,7 +135,7 @@ namespace garnoTra.BLL
             {
                 return new HIDDevice(oConfig, oSetting);
             }
-            else if (oSetting.Config.PortType == PortTypes.COM)
+            else if (oSetting.Config.PortType == PortTypes.SerialPort)
             { 
                 return new SerialPortDevice(oConfig, oSetting);
             }

@@ -107,7 +107,7 @@ namespace garnoTra.BLL
         {
             get
             {
-                if (Config.PortType == PortTypes.COM)
+                if (Config.PortType == PortTypes.SerialPort)
                 {
                     return this.CommPort;
                 }

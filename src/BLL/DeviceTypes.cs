@@ -6,6 +6,7 @@ namespace garnoTra.BLL
     {
         Cacheging = 0,
         Processing = 1,
+        Normal = 2,
     }
 
     /// <summary>

@@ -164,7 +164,7 @@ namespace garnoTra.Controls
 				// is picked the rest of the pass does not look further.
 				if(m_selectedItem == null)
 				{
-					if(dli.Device.ConnectionStatus != ConnectStatus.OffLine)
+					if(dli.Device.ConnectionStatus != ConnectStatus.NotConnected)
 					{
 						m_selectedItem = dli;
 						dli.Selected = false;

@@ -325,7 +325,7 @@ namespace garnoTra.Controls
 		
 			// Connection light: gray when offline, green when connected or recording is complete,
 			// red on error, a green triangle while recording. Any other status draws nothing.
-			if(Device.ConnectionStatus == ConnectStatus.OffLine)
+			if(Device.ConnectionStatus == ConnectStatus.NotConnected)
 			{
 				DrawCircle3D(g,rct,Brushes.Gray);
 			}
@@ -353,7 +353,7 @@ namespace garnoTra.Controls
 
 			// Reading light: bright green while reading outside a batch, dark green otherwise,
 			// gray when offline.
-			if(Device.ConnectionStatus == ConnectStatus.OffLine)
+			if(Device.ConnectionStatus == ConnectStatus.NotConnected)
 			{
 				DrawCircle3D(g,rct,Brushes.Gray);
 			}
@@ -396,7 +396,7 @@ namespace garnoTra.Controls
 			rct.Inflate(new Size(-10,-8));
 
 			//绘池
-			if(Device.ConnectionStatus == ConnectStatus.OffLine )
+			if(Device.ConnectionStatus == ConnectStatus.NotConnected )
 			{
 				g.FillRectangle(BrushBmpOffline,rct);
 			}
@@ -513,7 +513,7 @@ namespace garnoTra.Controls
 			}
 
 			//画OffLine状态
-			if(Device.ConnectionStatus == ConnectStatus.OffLine)
+			if(Device.ConnectionStatus == ConnectStatus.NotConnected)
 			{
 				StringFormat fm = new StringFormat();
 				fm.Alignment = StringAlignment.Center;
