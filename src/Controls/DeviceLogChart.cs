@@ -324,7 +324,7 @@ namespace garnoTra.Controls
             {
                 // A drag can start only from the graph's client area, but the graph still receives
                 // every left press.
-                if (m_Graph.HitTest(e.Location)== IcHitTest.HTClientArea)
+                if (m_Graph.HitTest(e.Location)== Graph.JsGraph.HiTestCode.Client)
                 {
                     m_bLbuttonDown = true;
                     m_ptDown = e.Location;

@@ -588,7 +588,7 @@ namespace garnoTra.Graph
                     // bar.
                     rcP.Offset(0, -rcP.Height);
 
-                    g.DrawString((Channel.Device.BatchStatus == BatchStatus.Receiving) ? Resources.TxtReceiving : Resources.TxtProcessing, SystemFonts.MessageBoxFont, Brushes.Black, rcP, oSf);
+                    g.DrawString((Channel.Device.BatchStatus == BatchStatusEnum.Cacheging) ? Resources.TxtReceiving : Resources.TxtProcessing, SystemFonts.MessageBoxFont, Brushes.Black, rcP, oSf);
 
                     
                     oBushG.Dispose();
