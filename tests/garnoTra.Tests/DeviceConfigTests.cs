@@ -1,0 +1,106 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using garnoTra.BLL;
+using garnoTra.Protocol;
+using Xunit;
+using Record = garnoTra.BLL.Record;
+
+namespace garnoTra.Tests
+{
+    /// <summary>
+    /// The shipped device configurations in src/Device, loaded by resource name as the program
+    /// does, and packs of their layouts turned into the records the device appends.
+    /// </summary>
+    public class DeviceConfigTests
+    {
+        static DeviceListItemSetting Load(string sName)
+        {
+            DeviceListItemSetting oSetting = new DeviceListItemSetting();
+            oSetting.FileName = sName;
+            oSetting.CommPort = "/tmp/ttyDeviceConfigTests";
+            oSetting.LoadConfig();
+            return oSetting;
+        }
+
+        /// <summary>
+        /// A serial pack is a "$..." line split at ";" as SerialPortDevice does; a HID pack is hex
+        /// bytes padded to HIDPakSize as HIDDevice copies them out of a report.
+        /// </summary>
+        static JSHidRecvPack Pack(DeviceConfig oConfig, string sPack)
+        {
+            if (oConfig.PortType == PortTypes.SerialPort)
+                return new JSHidRecvPack(sPack.Split(';'), oConfig);
+            byte[] bytPack = new byte[oConfig.HIDPakSize];
+            string[] sBytes = sPack.Split(' ');
+            for (int i = 0; i < sBytes.Length; i++)
+                bytPack[i] = byte.Parse(sBytes[i], NumberStyles.HexNumber);
+            return new JSHidRecvPack(bytPack, oConfig);
+        }
+
+        [Theory]
+        [InlineData("SerialCharger", PortTypes.SerialPort, typeof(SerialPortDevice), 1)]
+        [InlineData("HIDCharger", PortTypes.HID, typeof(HIDDevice), 2)]
+        public void ConfigurationLoadsByResourceName(string sName, PortTypes ePort, Type oDeviceType, int nChannels)
+        {
+            DeviceConfig oConfig = DeviceConfig.FromFile("garnoTra.Device." + sName + ".xml");
+            Assert.NotNull(oConfig);
+            DeviceListItemSetting oSetting = Load(sName);
+
+            Assert.Equal(ePort, oSetting.Config.PortType);
+            Assert.IsType(oDeviceType, oSetting.Device);
+            Assert.Equal(nChannels, oSetting.Device.Channels.Count);
+            Assert.Equal(oSetting.Config.Fields.Count, oSetting.FieldStyles.Count);
+            Assert.Equal(new[] { "Charge", "Discharge", "Rest" }, oSetting.Config.StatusCodes.Cast<DeviceStatus>().Select(o => o.Name));
+            Assert.NotNull(Assembly.GetAssembly(typeof(DeviceConfig)).GetManifestResourceStream("garnoTra.Device." + oSetting.Config.PicPath));
+        }
+
+        /// <summary>
+        /// The live record of a second pack of 4200 mV, 1500 mA, 25.3 °C on channel nChannel: Power
+        /// is [0]*[1]*1000 mW and Capacity adds [1]*2000/3600 mAh per record. Neither layout
+        /// carries a time stamp or an interval, so those keep 0 and the 2000 ms default.
+        /// </summary>
+        [Theory]
+        [InlineData("SerialCharger", "$1;1;4200;1500;253", 1)]
+        [InlineData("HIDCharger", "00 10 02 01 68 10 DC 05 FD 00", 2)]
+        public void PackBecomesTheRecordTheDeviceAppends(string sName, string sPack, int nChannel)
+        {
+            DeviceListItemSetting oSetting = Load(sName);
+            Device oDevice = oSetting.Device;
+
+            for (int i = 0; i < 2; i++)
+                oDevice.AppendRecord(new Record(Pack(oSetting.Config, sPack), oSetting.Config.FieldConfiguration));
+
+            Record oRecord = oDevice.Channels[nChannel - 1].CurrentRecord;
+            Assert.Equal(1, oRecord.Status);
+            Assert.Equal(nChannel, oRecord.ChannelID);
+            Assert.Equal(0, oRecord.TimeStmp);
+            Assert.Equal(2000, oRecord.TimeValue);
+            Assert.Equal(new[] { 4.2f, 1.5f, 25.3f, 6300f, 1.6667f }, oRecord.m_values.Select(f => (float)Math.Round(f, 4)));
+        }
+
+        /// <summary>
+        /// A change of state opens a section named from the status codes; an unknown state keeps
+        /// the default name. The running total carries on across sections.
+        /// </summary>
+        [Theory]
+        [InlineData("$1;2;4000;-1000;250", "Discharge", 0.2778f)]
+        [InlineData("$1;3;4000;0;250", "Rest", 0.8333f)]
+        [InlineData("$1;7;4000;0;250", "Monitor", 0.8333f)]
+        public void StateChangeOpensNamedSection(string sLine, string sSection, float fCapacity)
+        {
+            DeviceListItemSetting oSetting = Load("SerialCharger");
+            Device oDevice = oSetting.Device;
+            oDevice.ConnectionStatus = ConnectStatus.Connected;
+            oDevice.StartRecord();
+
+            foreach (string s in new[] { "$1;1;4200;1500;253", sLine })
+                oDevice.AppendRecord(new Record(Pack(oSetting.Config, s), oSetting.Config.FieldConfiguration));
+
+            Channel oChannel = oDevice.Channels[0];
+            Assert.Equal(new[] { "Charge", sSection }, oChannel.Sections.Select(o => o.Name));
+            Assert.Equal(fCapacity, oChannel.Sections[1].Records[0].m_values[4], 4);
+        }
+    }
+}
