@@ -62,15 +62,10 @@ namespace garnoTra
                 return;
             if (m_Channel != null)
             {
-                m_Channel.onNewSevtion -= new NewSectionEventhander(Channel_onNewSevtion);
+                BindEvents(false);
             }
             m_Channel = oChannel;
-            m_Channel.onNewSevtion += new NewSectionEventhander(Channel_onNewSevtion);
-            if (oChannel.Device != null)
-            {
-                oChannel.Device.onDocumentReset -= new EventHandler(Device_onDocumentReset);
-                oChannel.Device.onDocumentReset += new EventHandler(Device_onDocumentReset);
-            }
+            BindEvents(true);
 
             m_Chart.Channel = oChannel;
             m_Chart.Visible = true;
@@ -86,6 +81,35 @@ namespace garnoTra
             if (m_cbSections.SelectedIndex == -1)
             {
                 ShowSection(null);
+            }
+        }
+
+        /// <summary>
+        /// Follows the shown channel: its new sections, and the resets and downloads of its device's
+        /// document, after which the channel is shown again.
+        /// </summary>
+        private void BindEvents(bool bBind)
+        {
+            NewSectionEventhander oNewSection = new NewSectionEventhander(Channel_onNewSevtion);
+            EventHandler oReset = new EventHandler(Document_Reset);
+            TransModeChange oModeChanged = new TransModeChange(Document_OnDeviceModeChanged);
+            if (bBind)
+            {
+                m_Channel.onNewSevtion += oNewSection;
+                m_Channel.Document.OnDocumentReset += oReset;
+                m_Channel.Document.OnDeviceModeChanged += oModeChanged;
+            }
+            else
+            {
+                m_Channel.onNewSevtion -= oNewSection;
+                m_Channel.Document.OnDocumentReset -= oReset;
+                m_Channel.Document.OnDeviceModeChanged -= oModeChanged;
+            }
+            if (m_Channel.Device != null)
+            {
+                m_Channel.Device.onDocumentReset -= oReset;
+                if (bBind)
+                    m_Channel.Device.onDocumentReset += oReset;
             }
         }
 
@@ -111,19 +135,29 @@ namespace garnoTra
         }
 
         /// <summary>
-        /// A device that replaces its document (a download) gets its new channel shown again.
+        /// A device that resets or replaces its document gets its channel shown again.
         /// </summary>
-        private void Device_onDocumentReset(object sender, EventArgs e)
+        private void Document_Reset(object sender, EventArgs e)
         {
             if (this.InvokeRequired)
             {
-                this.BeginInvoke(new EventHandler(Device_onDocumentReset), new object[] { sender, e });
+                this.BeginInvoke(new EventHandler(Document_Reset), new object[] { sender, e });
                 return;
             }
-            Device oDevice = (Device)sender;
-            if (m_Channel != null && m_Channel.Device == oDevice)
+            if (m_Channel.Device != null)
             {
-                ShowChannel(oDevice.Channels[m_Channel.ChannelNo - 1]);
+                ShowChannel(m_Channel.Device.Channels[m_Channel.ChannelNo - 1]);
+            }
+        }
+
+        /// <summary>
+        /// The views skip records while a download runs, so they are filled again at its end.
+        /// </summary>
+        private void Document_OnDeviceModeChanged(object sender, DeviceModeEventArgs e)
+        {
+            if (e.Mode == DeviceModes.BatchEnd)
+            {
+                Document_Reset(sender, e);
             }
         }
 
@@ -402,14 +436,14 @@ namespace garnoTra
             oMain.Panel2.Controls.Add(oViews);
             oMain.Panel2.Controls.Add(oBar);
 
-            this.ClientSize = new Size(1200, 760);
+            this.ClientSize = new Size(1360, 800);
             this.Controls.Add(oMain);
             this.Controls.Add(oMenu);
             this.MainMenuStrip = oMenu;
             this.Text = "garnoTra";
             this.ResumeLayout(false);
             this.PerformLayout();
-            oMain.SplitterDistance = 420;
+            oMain.SplitterDistance = 560;
             oViews.SplitterDistance = 420;
             oLists.SplitterDistance = 300;
         }

@@ -24,7 +24,6 @@ fi
 unset HID_DEVICE_NS
 NAME=$1 SERIAL=$2 REPORTS=$3
 shift 4
-[ "$REPORTS" = - ] && REPORTS=/dev/stdin
 
 n=0
 while [ -e /dev/hidraw$n ]; do n=$((n + 1)); done
@@ -39,20 +38,24 @@ trap 'rm -f "$FIFO"' EXIT
 trap 'exit 130' INT TERM
 # Held open read-write, so the reader's open never blocks and sees no end of stream until unplug.
 exec 3<>"$FIFO"
+if [ "$REPORTS" = - ]; then exec 4<&0; else exec 4< "$REPORTS"; fi
 
-"$@" 3>&- &
+"$@" 3>&- 4<&- &
 PID=$!
 
-while [ -p "$FIFO" ] && IFS= read -r LINE; do
+# The reports are fed in the background, so this script ends with COMMAND.
+while [ -p "$FIFO" ] && IFS= read -r LINE <&4; do
     HEX=${LINE%%#*}
     HEX=${HEX//[^0-9A-Fa-f]/}
     [ -z "$HEX" ] && continue
     HEX=$(printf '%-130s' "$HEX")
     HEX=${HEX// /0}
     printf "$(sed 's/../\\x&/g' <<< "${HEX:0:130}")" >&3
-done < "$REPORTS"
+done &
+FEEDER=$!
 
 while [ -p "$FIFO" ] && kill -0 $PID 2> /dev/null; do sleep 0.2; done
 # Unplugged or COMMAND gone: the reader now sees the end of the stream.
+kill $FEEDER 2> /dev/null
 exec 3>&-
 wait $PID

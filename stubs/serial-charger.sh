@@ -10,6 +10,6 @@ PORT=${1:-/tmp/ttyCharger}
 [ -n "$2" ] && exec <"$2"
 export DELAY=${DELAY:-1}
 # Run by socat once the pty is opened, writing to the pty and reading this script's input.
-export FEED='tr -d "\r" | while IFS= read -r sLine || [ -n "$sLine" ]; do
+export FEED='stdbuf -oL tr -d "\r" | while IFS= read -r sLine || [ -n "$sLine" ]; do
     printf "%s\r\n" "$sLine"; sleep "$DELAY"; done'
 exec socat -U PTY,link="$PORT",raw,echo=0,wait-slave SYSTEM:'eval "$FEED"',ignoreeof

@@ -503,7 +503,14 @@ namespace garnoTra.BLL
         protected bool _IsNewSection = true;
         public void ThreadEntry()
         {
-            TheadEntryInternal();
+            // EJect interrupts the thread to wake it from a wait; that ends the thread.
+            try
+            {
+                TheadEntryInternal();
+            }
+            catch (ThreadInterruptedException)
+            {
+            }
         }
         /// <summary>
         /// Each subclass must override this. The base version throws on the worker thread.

@@ -104,12 +104,11 @@ namespace garnoTra.BLL
                 if (bPrintGraph)
                 {
                     m_Graph.Move(0, 0, (int)pageBounds.Width, (int)(60000 / dpiY));
-                    // The bitmap is sized in device pixels while its Graphics uses hundredths of
-                    // an inch, so the graph draws with the same units as the page.
+                    // The bitmap is sized in device pixels while its Graphics is scaled to
+                    // hundredths of an inch, so the graph draws with the same units as the page.
                     Bitmap bmp = new Bitmap((int)(pageBounds.Width * dpiX / 100), 600);
                     Graphics oGraph = Graphics.FromImage(bmp);
-                    oGraph.PageUnit = GraphicsUnit.Inch;
-                    oGraph.PageScale = 0.01f;
+                    oGraph.ScaleTransform(dpiX / 100, dpiY / 100);
                     m_Graph.Draw(oGraph);
                     g.DrawImage(bmp, pageBounds.X, pageBounds.Y + m_OffsetY);
                     oGraph.Dispose();

@@ -64,10 +64,8 @@ namespace garnoTra.Dialogs {
         int m_curSection = 0;
         int m_PageCount;
         private void printDocument1_PrintPage(object sender, PrintPageEventArgs e) {
-            // Hundredths of an inch match the units of MarginBounds, so rectangles and offsets
-            // need no conversion.
-            e.Graphics.PageUnit = GraphicsUnit.Inch;
-            e.Graphics.PageScale = 1.0f / 100;
+            // A printer page is drawn in hundredths of an inch (its Display unit), the units of
+            // MarginBounds, so rectangles and offsets need no conversion.
             bool isEndOfSection;
 
             // 打印第1页需要加上抬头
