@@ -182,7 +182,7 @@ namespace garnoTra.Dialogs {
 
             if (result == DialogResult.OK) {
                 this.printDocument1.PrinterSettings = this.printDocument1.PrinterSettings;
-                this.printDocument1.PrintController = this.printDocument1.PrintController;
+                this.printDocument1.PrintController = new StandardPrintController();
                 this.printDocument1.Print();
             }
         }
