@@ -14,6 +14,7 @@ BIN=src/bin/Debug/net48
 gcc -shared -fPIC -o /tmp/ptyioctl.so stubs/ptyioctl.c -ldl
 
 pgrep -x cupsd > /dev/null || cupsd
+for i in $(seq 40); do lpstat -r | grep -qx 'scheduler is running' && break; sleep 0.5; done
 lpadmin -p PDF -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd -E
 lpadmin -d PDF
 
