@@ -117,7 +117,11 @@ namespace garnoTra
         {
             m_Chart.Section = oSection;
             m_FieldList.Section = oSection;
-            m_RecordList.Section = oSection;
+            // Without a section the table is only cleared, since in all-sections mode it binds none.
+            if (oSection == null)
+                m_RecordList.Reset();
+            else
+                m_RecordList.Section = oSection;
         }
 
         private void Channel_onNewSevtion(object sender, NewSectionEventArgs e)
@@ -241,14 +245,25 @@ namespace garnoTra
                 ListViewToExcel.ExportToExcel(m_RecordList, sFile);
         }
 
-        private void miPrintPreview_Click(object sender, EventArgs e)
+        /// <summary>
+        /// The preview prints the sections of the document's first channel: the shown section when
+        /// it is one of them, else the first. Null when there is none.
+        /// </summary>
+        internal DlgPrintPreview CreatePrintPreview()
         {
-            if (m_Channel == null)
-                return;
+            if (m_Channel == null || m_Channel.Document.Channels[0].Sections.Count == 0)
+                return null;
             DlgPrintPreview oDlg = new DlgPrintPreview();
             oDlg.DeviceDocument = m_Channel.Document;
-            oDlg.CurrentSectionID = Math.Max(m_cbSections.SelectedIndex, 0);
-            oDlg.ShowDialog(this);
+            oDlg.CurrentSectionID = Math.Max(m_Channel.Document.Channels[0].Sections.IndexOf(m_cbSections.SelectedItem as Section), 0);
+            return oDlg;
+        }
+
+        private void miPrintPreview_Click(object sender, EventArgs e)
+        {
+            DlgPrintPreview oDlg = CreatePrintPreview();
+            if (oDlg != null)
+                oDlg.ShowDialog(this);
         }
         #endregion
 
@@ -271,15 +286,23 @@ namespace garnoTra
         internal List<JSHIDPort> GetNewlyPorts()
         {
             List<JSHIDPort> lstPorts = JSHID.GetHIDPorts();
-            foreach (DeviceListItemSetting oSet in m_Config.DeviceSets)
-            {
-                lstPorts.RemoveAll(delegate(JSHIDPort oPort) { return oPort.SerialNumber == oSet.HIDInfo.SerialNumber; });
-            }
+            lstPorts.RemoveAll(new Predicate<JSHIDPort>(IsKnownPort));
             return lstPorts;
         }
 
+        private bool IsKnownPort(JSHIDPort oPort)
+        {
+            foreach (DeviceListItemSetting oSet in m_Config.DeviceSets)
+            {
+                if (oPort.SerialNumber == oSet.HIDInfo.SerialNumber)
+                    return true;
+            }
+            return false;
+        }
+
         /// <summary>
-        /// Adds a device setting for each port and starts it in the device list.
+        /// Adds a device setting for each port that has a device configuration, as the ports listed
+        /// by DlgNewlyDevice do, and starts it in the device list.
         /// </summary>
         internal void AddDevices(List<JSHIDPort> lstPorts)
         {
@@ -289,6 +312,8 @@ namespace garnoTra
                 oSet.FileName = oPort.DeviceName;
                 oSet.HIDInfo = oPort;
                 oSet.LoadConfig();
+                if (oSet.Config == null)
+                    continue;
                 m_Config.DeviceSets.Add(oSet);
                 m_DeviceList.AddDevice(oSet);
             }
@@ -343,6 +368,11 @@ namespace garnoTra
                 MessageBox.Show(this, sMessage, Text);
         }
 
+        private void miCheckUpdate_Click(object sender, EventArgs e)
+        {
+            ShowUpdate(true);
+        }
+
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
@@ -365,6 +395,25 @@ namespace garnoTra
             m_Config.SavetoFile(m_ConfigFile);
         }
 
+        private void miExit_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        /// <summary>
+        /// A field shown or hidden, by its check box or its style dialog, shows or hides its curve
+        /// and ruler.
+        /// </summary>
+        private void FieldList_OnFieldStypeChanged(object sender, EventArgs e)
+        {
+            m_Chart.ResetRulerVisible();
+        }
+
+        private void FieldList_ItemChecked(object sender, ItemCheckedEventArgs e)
+        {
+            m_Chart.ResetRulerVisible();
+        }
+
         private ToolStripMenuItem AddMenu(ToolStripMenuItem oParent, string sText, EventHandler oClick)
         {
             ToolStripMenuItem oItem = new ToolStripMenuItem(sText, null, oClick);
@@ -382,14 +431,14 @@ namespace garnoTra
             AddMenu(miFile, "Export to &CSV...", new EventHandler(miExportCsv_Click));
             AddMenu(miFile, "Export to &Excel...", new EventHandler(miExportExcel_Click));
             AddMenu(miFile, "Print pre&view...", new EventHandler(miPrintPreview_Click));
-            AddMenu(miFile, "E&xit", delegate { Close(); });
+            AddMenu(miFile, "E&xit", new EventHandler(miExit_Click));
             ToolStripMenuItem miDevice = new ToolStripMenuItem("&Device");
             AddMenu(miDevice, "&Start recording", new EventHandler(miStartRecord_Click));
             AddMenu(miDevice, "S&top recording", new EventHandler(miStopRecord_Click));
             AddMenu(miDevice, "&Add newly attached devices...", new EventHandler(miAddDevices_Click));
             AddMenu(miDevice, "&Remove device", new EventHandler(miRemoveDevice_Click));
             ToolStripMenuItem miHelp = new ToolStripMenuItem("&Help");
-            AddMenu(miHelp, "&Check for update", delegate { ShowUpdate(true); });
+            AddMenu(miHelp, "&Check for update", new EventHandler(miCheckUpdate_Click));
             oMenu.Items.AddRange(new ToolStripItem[] { miFile, miDevice, miHelp });
 
             m_DeviceList = new DeviceListCtrl();
@@ -417,7 +466,8 @@ namespace garnoTra
             m_Chart.Visible = false;
             m_FieldList = new FieldListView();
             m_FieldList.Dock = DockStyle.Fill;
-            m_FieldList.OnFieldStypeChanged += delegate { m_Chart.ResetRulerVisible(); };
+            m_FieldList.OnFieldStypeChanged += new EventHandler(FieldList_OnFieldStypeChanged);
+            m_FieldList.ItemChecked += new ItemCheckedEventHandler(FieldList_ItemChecked);
             m_RecordList = new RecordListView();
             m_RecordList.Dock = DockStyle.Fill;
 

@@ -29,19 +29,25 @@ namespace garnoTra.BLL
             m_recordListView.Section = oSection;
 
             // Hidden columns are collected first and removed afterward, since removing inside the
-            // loop would shift the indexes that match Fields[i].
+            // loop would shift the indexes that match Fields[i]. Column 0 is Time, so field i is
+            // column i + 1; each row loses that column's sub-item with it, so the values stay
+            // under their headers.
             List<ColumnHeader> delCh = new List<ColumnHeader>();
 
             for (int i = 0; i < oSection.Channel.Document.Fields.Count; i++)
             {
                 if (!oSection.Channel.Document.Fields[i].Style.IsShow)
                 {
-                    delCh.Add(m_recordListView.Columns[i]);
+                    delCh.Add(m_recordListView.Columns[i + 1]);
                 }
             }
 
             foreach (ColumnHeader ch in delCh)
             {
+                foreach (ListViewItem oItem in m_recordListView.Items)
+                {
+                    oItem.SubItems.RemoveAt(ch.Index);
+                }
                 m_recordListView.Columns.Remove(ch);
             }
 

@@ -178,6 +178,9 @@ namespace garnoTra.Dialogs
 			checkedListBox1.FormattingEnabled = true;
 			resources.ApplyResources(checkedListBox1, "checkedListBox1");
 			checkedListBox1.Name = "checkedListBox1";
+			checkedListBox1.SelectedIndexChanged += new EventHandler(checkedListBox1_SelectedIndexChanged);
+			checkedListBox1.ItemCheck += new ItemCheckEventHandler(checkedListBox1_ItemCheck);
+			checkedListBox1.MouseClick += new MouseEventHandler(checkedListBox1_MouseClick);
 			AcceptButton = btnOK;
 			resources.ApplyResources(this, "$this");
 			base.AutoScaleMode = AutoScaleMode.Font;

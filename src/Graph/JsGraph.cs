@@ -254,6 +254,9 @@ namespace garnoTra.Graph
         }
         public override bool OnKeyDown(KeyEventArgs e)
         {
+            // Without a section (none recorded yet, or a download running) there is no cursor.
+            if (m_Section == null)
+                return base.OnKeyDown(e);
             if (e.KeyCode == Keys.Right)
             {
                 // SelectedIndex of -1 means no cursor; arrow keys do nothing until a record is
