@@ -1,18 +1,18 @@
 #!/bin/bash
 # Stand-in for a USB HID charger as Linux shows one: a hidraw device whose sysfs entry
 # /sys/class/hidraw/<node>/device/uevent gives HID_NAME, HID_UNIQ and HID_ID, and whose node
-# /dev/<node> delivers 65-byte input reports: report ID 00, then the 64-byte pack (its byte 0
-# unused, byte 1 the type: 10/11 data, 20 an order whose code is byte 2).
+# /dev/<node> delivers 64-byte input reports without a report ID, as the kernel does for a device
+# without numbered reports: the pack (byte 0 unused, byte 1 the type: 10/11 data, 20 an order).
 #
 # usage (as root): stubs/hid-device.sh NAME SERIAL REPORTS_FILE_OR_- -- COMMAND [ARG...]
 #   NAME     HID_NAME, the name of the device configuration (e.g. HIDCharger)
 #   SERIAL   HID_UNIQ, the serial number
 #   REPORTS  a file of reports, or - for standard input: one report a line in hex (spaces allowed,
-#            "#" starts a comment), zero-padded or cut to 65 bytes and written as it is read
+#            "#" starts a comment), zero-padded or cut to 64 bytes and written as it is read
 #   COMMAND  run in a private mount namespace where this is the only /sys/class/hidraw entry
 # The node is the first free /dev/hidrawN, made a FIFO. Removing it unplugs the device; it is
 # removed when this script ends. Exits with COMMAND's status.
-# e.g. echo '00 00 10 01 01 6810' | stubs/hid-device.sh HIDCharger SN1 - -- sh -c 'head -c 65 /dev/hidraw* | xxd'
+# e.g. echo '00 10 01 01 6810' | stubs/hid-device.sh HIDCharger SN1 - -- sh -c 'head -c 64 /dev/hidraw* | xxd'
 
 if [ $# -lt 5 ] || [ "$4" != "--" ]; then
     sed -n '7,12s/^# \{0,1\}//p' "$0" >&2
@@ -48,9 +48,9 @@ while [ -p "$FIFO" ] && IFS= read -r LINE <&4; do
     HEX=${LINE%%#*}
     HEX=${HEX//[^0-9A-Fa-f]/}
     [ -z "$HEX" ] && continue
-    HEX=$(printf '%-130s' "$HEX")
+    HEX=$(printf '%-128s' "$HEX")
     HEX=${HEX// /0}
-    printf "$(sed 's/../\\x&/g' <<< "${HEX:0:130}")" >&3
+    printf "$(sed 's/../\\x&/g' <<< "${HEX:0:128}")" >&3
 done &
 FEEDER=$!
 

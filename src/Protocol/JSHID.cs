@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace garnoTra.Protocol
 {
     /// <summary>
     /// Reads input reports from a Linux hidraw node. Devices are found through
-    /// /sys/class/hidraw/*/device/uevent and the node /dev/&lt;name&gt; is read as a file stream.
+    /// /sys/class/hidraw/*/device/uevent and the node /dev/&lt;name&gt; is read as a file stream,
+    /// one report a read, without a report ID byte for a device without numbered reports.
     /// </summary>
     public class JSHID
     {
@@ -26,7 +26,7 @@ namespace garnoTra.Protocol
         /// <summary>
         /// A report read still waiting for data; the next Read picks it up so none is lost.
         /// </summary>
-        Task<byte[]> m_oRead;
+        ReportRead m_oRead;
 
         public JSHID(JSHIDPort oPort)
         {
@@ -118,24 +118,24 @@ namespace garnoTra.Protocol
         }
 
         /// <summary>
-        /// Reads one report of nLen bytes, report ID first, into buf and returns nLen. Returns 0
-        /// when none came within 100 ms; if the node has gone by then, the device is closed and
-        /// OnDisconnected raised.
+        /// Reads one report of nLen - 1 bytes into buf after a report ID of 0 at buf[0], and
+        /// returns nLen. Returns 0 when none came within 100 ms; if the node has gone by then, the
+        /// device is closed and OnDisconnected raised.
         /// </summary>
         public int Read(byte[] buf, int nLen)
         {
             if (m_oRead == null)
             {
-                FileStream oStream = m_oStream;
-                m_oRead = Task.Run(() => ReadReport(oStream, nLen));
+                m_oRead = new ReportRead(m_oStream, nLen - 1);
             }
-            if (m_oRead.Wait(100))
+            if (m_oRead.m_thread.Join(100))
             {
-                byte[] bytReport = m_oRead.Result;
+                byte[] bytReport = m_oRead.m_bytReport;
                 m_oRead = null;
                 if (bytReport != null)
                 {
-                    Buffer.BlockCopy(bytReport, 0, buf, 0, nLen);
+                    buf[0] = 0;
+                    Buffer.BlockCopy(bytReport, 0, buf, 1, nLen - 1);
                     return nLen;
                 }
                 // End of stream or a failed read: wait as for a report that did not come.
@@ -151,27 +151,39 @@ namespace garnoTra.Protocol
         }
 
         /// <summary>
-        /// Null at end of stream, or when the read fails because the device went or was closed.
+        /// One report read on a thread of its own, so that Read waits for it 100 ms at a time.
         /// </summary>
-        static byte[] ReadReport(FileStream oStream, int nLen)
+        class ReportRead
         {
-            byte[] bytReport = new byte[nLen];
-            int nRead = 0;
-            try
+            FileStream m_oStream;
+            public byte[] m_bytReport;
+            public Thread m_thread;
+
+            public ReportRead(FileStream oStream, int nLen)
             {
-                while (nRead < nLen)
+                m_oStream = oStream;
+                m_bytReport = new byte[nLen];
+                m_thread = new Thread(new ThreadStart(ThreadEntry));
+                m_thread.IsBackground = true;
+                m_thread.Start();
+            }
+
+            /// <summary>
+            /// hidraw gives one report a read; a shorter one leaves the rest 0. m_bytReport is null
+            /// at end of stream, or when the read fails because the device went or was closed.
+            /// </summary>
+            void ThreadEntry()
+            {
+                try
                 {
-                    int n = oStream.Read(bytReport, nRead, nLen - nRead);
-                    if (n == 0)
-                        return null;
-                    nRead += n;
+                    if (m_oStream.Read(m_bytReport, 0, m_bytReport.Length) == 0)
+                        m_bytReport = null;
+                }
+                catch (Exception)
+                {
+                    m_bytReport = null;
                 }
             }
-            catch (Exception)
-            {
-                return null;
-            }
-            return bytReport;
         }
 
         /// <summary>
