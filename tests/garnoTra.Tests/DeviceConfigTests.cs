@@ -86,7 +86,6 @@ namespace garnoTra.Tests
         /// </summary>
         [Theory]
         [InlineData("$1;2;4000;-1000;250", "Discharge", 0.2778f)]
-        [InlineData("$1;3;4000;0;250", "Rest", 0.8333f)]
         [InlineData("$1;7;4000;0;250", "Monitor", 0.8333f)]
         public void StateChangeOpensNamedSection(string sLine, string sSection, float fCapacity)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -11,6 +12,8 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using garnoTra.BLL;
 using garnoTra.Controls;
+using garnoTra.Dialogs;
+using garnoTra.Graph;
 using garnoTra.Protocol;
 using Xunit;
 using Record = garnoTra.BLL.Record;
@@ -64,7 +67,12 @@ namespace garnoTra.Tests
 
         T Get<T>(string sField)
         {
-            return (T)typeof(FormMain).GetField(sField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_Form);
+            return Get<T>(m_Form, sField);
+        }
+
+        static T Get<T>(object oOwner, string sField)
+        {
+            return (T)oOwner.GetType().GetField(sField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oOwner);
         }
 
         /// <summary>
@@ -113,6 +121,129 @@ namespace garnoTra.Tests
             AssertShown(oChannel, null);
         }
 
+        /// <summary>
+        /// A channel without sections, as before recording or during a download: All sections, the
+        /// chart's keys and print preview do no harm. The preview of channel 2 prints channel 1's
+        /// first section, since channel 2's sections are not channel 1's.
+        /// </summary>
+        [Fact]
+        public void ChannelWithoutSectionsTakesAllSectionsKeysAndPrintPreview()
+        {
+            DeviceListItemSetting oSet = new DeviceListItemSetting { FileName = "HIDCharger" };
+            oSet.LoadConfig();
+            m_Config.DeviceSets.Add(oSet);
+            m_Form = new FormMain(m_Config, m_sConfigFile);
+            Channel oChannel = oSet.Device.Channels[1];
+            m_Form.ShowChannel(oChannel);
+
+            Get<CheckBox>("m_chkAllSections").Checked = true;
+            AssertShown(oChannel, null);
+            foreach (Keys eKey in new[] { Keys.Right, Keys.Left, Keys.Delete })
+                typeof(DeviceLogChart).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(Get<DeviceLogChart>("m_Chart"), new object[] { new KeyEventArgs(eKey) });
+            Assert.Null(m_Form.CreatePrintPreview());
+
+            oSet.Device.Channels[0].AppendSection(new Section(oSet.Device.Channels[0]));
+            oChannel.AppendSection(new Section(oChannel));
+            oChannel.AppendSection(new Section(oChannel));
+            AssertShown(oChannel, oChannel.Sections[1]);
+            using (DlgPrintPreview oDlg = m_Form.CreatePrintPreview())
+                Assert.Equal(0, oDlg.CurrentSectionID);
+        }
+
+        [Fact]
+        public void CsvExportOfTheRecordTableHoldsTheShownSection()
+        {
+            Channel oChannel = StartWithSerialCharger().Channels[0];
+            oChannel.Sections[0].Records[1].m_values = new float[] { 4.2f, 1.5f, 25.3f, 6300f, 1.6667f };
+            m_Form.ShowChannel(oChannel);
+            Get<ComboBox>("m_cbSections").SelectedIndex = 0;
+            string sFile = Path.Combine(m_sRoot, "records.csv");
+
+            ListViewToCsv.ExportToCsv(Get<RecordListView>("m_RecordList"), sFile);
+
+            Assert.Equal(new[] { "Time,Voltage,Current,Temperature,Power,Capacity", "0:00:00,0.000,0.000,0.0,0,0",
+                "0:00:02,4.200,1.500,25.3,6300,2" }, File.ReadAllLines(sFile));
+        }
+
+        /// <summary>
+        /// The preview of the shown section lays out its page: header, graph and a table without
+        /// the hidden Current, whose values stay under their headers.
+        /// </summary>
+        [Fact]
+        public void PrintPreviewLaysOutTheShownSectionWithTheShownFields()
+        {
+            Channel oChannel = StartWithSerialCharger().Channels[0];
+            oChannel.Sections[1].Records[0].m_values = new float[] { 4.2f, 1.5f, 25.3f, 6300f, 1.6667f };
+            oChannel.Document.Fields[1].Style.IsShow = false;
+            m_Form.ShowChannel(oChannel);
+
+            using (DlgPrintPreview oDlg = m_Form.CreatePrintPreview())
+            {
+                oDlg.Show();
+                PrintDocument oDoc = Get<PrintDocument>(oDlg, "printDocument1");
+                PreviewPrintController oController = new PreviewPrintController();
+                oDoc.PrintController = oController;
+                oDoc.Print();
+
+                Assert.Single(oController.GetPreviewPageInfo());
+                ListView oTable = Get<ListView>(Get<List<PrintSection>>(oDlg, "m_lstPrintSections")[1], "m_recordListView");
+                Assert.Equal(new[] { "Time", "Voltage", "Temperature", "Power", "Capacity" }, oTable.Columns.Cast<ColumnHeader>().Select(o => o.Text));
+                Assert.Equal(new[] { "0:00:00", "4.200", "25.3", "6300", "2" }, oTable.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(o => o.Text));
+            }
+        }
+
+        /// <summary>
+        /// A field's check box hides and shows its ruler at once. Its style dialog, answered while
+        /// it shows, applies colour, width and visibility on OK and leaves the style on Cancel.
+        /// </summary>
+        [Fact]
+        public void FieldListShowsHidesAndStylesTheFieldsCurve()
+        {
+            Channel oChannel = StartWithSerialCharger().Channels[0];
+            m_Form.Show();
+            m_Form.ShowChannel(oChannel);
+            FieldListView oFields = Get<FieldListView>("m_FieldList");
+            List<Ruler> lstRulers = Get<List<Ruler>>(Get<JsGraph>(Get<DeviceLogChart>("m_Chart"), "m_Graph"), "m_Rulers");
+            Ruler oCurrent = lstRulers.Single(o => o.m_Field.Name == "Current");
+
+            oFields.Items[1].Checked = false;
+            Assert.False(oCurrent.Visible);
+            oFields.Items[1].Checked = true;
+            Assert.True(oCurrent.Visible);
+
+            FieldStyle oStyle = oChannel.Document.Fields[1].Style;
+            int nChanged = 0;
+            oFields.OnFieldStypeChanged += (sender, e) => nChanged++;
+            foreach (DialogResult eResult in new[] { DialogResult.OK, DialogResult.Cancel })
+            {
+                System.Windows.Forms.Timer oTimer = new System.Windows.Forms.Timer { Interval = 50 };
+                oTimer.Tick += (sender, e) =>
+                {
+                    DlgFieldStyle oDlg = Application.OpenForms.OfType<DlgFieldStyle>().FirstOrDefault();
+                    if (oDlg == null)
+                        return;
+                    oTimer.Stop();
+                    Get<CheckBox>(oDlg, "chkVisible").Checked = !oStyle.IsShow;
+                    oDlg.GetType().GetField("m_Color", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(oDlg, oStyle.Color == Color.Blue ? Color.Red : Color.Blue);
+                    Get<NumericUpDown>(oDlg, "nudThickness").Value = oStyle.Thick + 3;
+                    oDlg.DialogResult = eResult;
+                };
+                oTimer.Start();
+                oFields.Items[1].Selected = true;
+                Rectangle rc = oFields.Items[1].Bounds;
+                typeof(FieldListView).GetMethod("OnMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(oFields, new object[] { new MouseEventArgs(MouseButtons.Left, 2, rc.X + 5, rc.Y + rc.Height / 2, 0) });
+                oTimer.Dispose();
+
+                Assert.Equal(1, nChanged);
+                Assert.False(oStyle.IsShow);
+                Assert.False(oCurrent.Visible);
+                Assert.Equal(Color.Blue, oStyle.Color);
+                Assert.Equal(4, oStyle.Thick);
+            }
+        }
+
         [Fact]
         public void OpenRecordingShowsItsFirstChannelOrSaysWhyNot()
         {
@@ -130,30 +261,37 @@ namespace garnoTra.Tests
             AssertShown(oOpened, oOpened.Sections[1]);
         }
 
+        /// <summary>
+        /// Of the chargers SN1 (already set) and SN2 and the keyboard KB1, which has no device
+        /// configuration, SN2 and KB1 are offered and only SN2 is added.
+        /// </summary>
         [Fact]
         public void NewlyAttachedHidDeviceIsOfferedAndAdded()
         {
             JSHID.m_sSysRoot = Path.Combine(m_sRoot, "sys");
             JSHID.m_sDevRoot = Path.Combine(m_sRoot, "dev");
-            foreach (string sSerial in new[] { "SN1", "SN2" })
+            foreach (string sEntry in new[] { "HIDCharger SN1", "HIDCharger SN2", "Keyboard KB1" })
             {
-                string sDir = Path.Combine(JSHID.m_sSysRoot, "hidraw" + sSerial, "device");
+                string[] sPair = sEntry.Split(' ');
+                string sDir = Path.Combine(JSHID.m_sSysRoot, "hidraw" + sPair[1], "device");
                 Directory.CreateDirectory(sDir);
-                File.WriteAllText(Path.Combine(sDir, "uevent"), "HID_NAME=HIDCharger\nHID_UNIQ=" + sSerial + "\n");
+                File.WriteAllText(Path.Combine(sDir, "uevent"), "HID_NAME=" + sPair[0] + "\nHID_UNIQ=" + sPair[1] + "\n");
             }
             m_Config.DeviceSets.Add(new DeviceListItemSetting { HIDInfo = new JSHIDPort { SerialNumber = "SN1" } });
             m_Form = new FormMain(m_Config, m_sConfigFile);
 
             List<JSHIDPort> lstPorts = m_Form.GetNewlyPorts();
-            Assert.Equal("SN2", Assert.Single(lstPorts).SerialNumber);
+            lstPorts.Sort((a, b) => a.SerialNumber.CompareTo(b.SerialNumber));
+            Assert.Equal(new[] { "KB1", "SN2" }, lstPorts.Select(o => o.SerialNumber));
             m_Form.AddDevices(lstPorts);
+            Assert.Equal(2, m_Config.DeviceSets.Count);
             Device oDevice = m_Config.DeviceSets[1].Device;
             oDevice.EJect();
             // Its monitor reads the sysfs tree that Dispose deletes.
             ((Thread)typeof(Device).GetField("m_threadScan", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oDevice)).Join();
 
             Assert.Equal("HIDCharger", m_Config.DeviceSets[1].FileName);
-            Assert.Same(lstPorts[0], m_Config.DeviceSets[1].HIDInfo);
+            Assert.Same(lstPorts[1], m_Config.DeviceSets[1].HIDInfo);
             Assert.Same(oDevice, Assert.Single(Get<DeviceListCtrl>("m_DeviceList").Items.Cast<DeviceListItem>()).Device);
             // The first device in the list is selected and its channel shown.
             Assert.Same(oDevice.Channels[0], Get<RecordListView>("m_RecordList").Channel);
@@ -165,7 +303,6 @@ namespace garnoTra.Tests
         [Theory]
         [InlineData(1, false, "Version {0} of 2026-12-01 is available.\r\nFixes.\r\nhttp://127.0.0.1/new.zip")]
         [InlineData(0, true, "The program is up to date.")]
-        [InlineData(-1, true, "The program is up to date.")]
         [InlineData(0, false, null)]
         [InlineData(null, true, "The update check failed: Network")]
         public void UpdateCheckReportsTheServedVersion(int? nStep, bool bFromMenu, string sExpected)

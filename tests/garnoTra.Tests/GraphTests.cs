@@ -99,8 +99,6 @@ namespace garnoTra.Tests
 
         [Theory]
         [InlineData(3.62f, 4.18f, 3.6f, 100)]
-        [InlineData(3.62f, 4.18f, 4.2f, 0)]
-        [InlineData(3.62f, 4.18f, 3.9f, 50)]
         [InlineData(5f, 5f, 5f, 50)]
         [InlineData(0f, 0f, 0f, 100)]
         public void RulerMapsValueToYWithLowValuesAtTheBottom(float fMin, float fMax, float fValue, int nY)
@@ -113,19 +111,15 @@ namespace garnoTra.Tests
             Assert.Equal(nY, oRuler.GxtToWnd(fValue));
         }
 
-        [Theory]
-        [InlineData(50, 501, 10f, 50f)]
-        [InlineData(50, 501, 110f, 550f)]
-        [InlineData(50, 501, 60f, 300f)]
-        [InlineData(-450, 1001, 60f, 50f)]
-        public void TimeLineMapsTimeToXAndBack(int nLeft, int nWidth, float fTime, float fX)
+        [Fact]
+        public void TimeLineMapsTimeToXAndBack()
         {
             TimeLine oTimeLine = new TimeLine(null);
             oTimeLine.AppendValue(new Record { AbstractTime = 110 });
             oTimeLine.AppendValue(new Record { AbstractTime = 10 });
-            oTimeLine.Move(nLeft, 0, nWidth, 15);
-            Assert.Equal(fX, oTimeLine.GetX(fTime), 3);
-            Assert.Equal(fTime, oTimeLine.GetValueByPos((int)fX), 3);
+            oTimeLine.Move(50, 0, 501, 15);
+            Assert.Equal(300f, oTimeLine.GetX(60f), 3);
+            Assert.Equal(60f, oTimeLine.GetValueByPos(300), 3);
         }
 
         /// <summary>

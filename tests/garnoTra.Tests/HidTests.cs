@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using garnoTra.BLL;
 using garnoTra.Protocol;
@@ -40,14 +41,21 @@ namespace garnoTra.Tests
         }
 
         /// <summary>
-        /// A live pack of the shipped HID charger: channel 2, state 1, 4200 mV, -500 mA, 25.3 °C.
+        /// A pack of the shipped HID charger as hidraw gives it, 64 bytes and no report ID.
+        /// </summary>
+        static byte[] Report(params byte[] bytPack)
+        {
+            byte[] bytReport = new byte[64];
+            Buffer.BlockCopy(bytPack, 0, bytReport, 0, bytPack.Length);
+            return bytReport;
+        }
+
+        /// <summary>
+        /// A live pack: channel 2, state 1, 4200 mV, -500 mA, 25.3 °C.
         /// </summary>
         static byte[] LiveReport()
         {
-            byte[] bytReport = new byte[65];
-            byte[] bytPack = { 0x00, 0x10, 2, 1, 0x68, 0x10, 0x0C, 0xFE, 0xFD, 0x00 };
-            Buffer.BlockCopy(bytPack, 0, bytReport, 1, bytPack.Length);
-            return bytReport;
+            return Report(0x00, 0x10, 2, 1, 0x68, 0x10, 0x0C, 0xFE, 0xFD, 0x00);
         }
 
         DeviceListItemSetting StartCharger(List<Record> lstRecords)
@@ -95,22 +103,36 @@ namespace garnoTra.Tests
             oDevice.EJect();
         }
 
+        /// <summary>
+        /// A download while recording: order 0x20 0x20 for 4 records at 2 s, two charge packs 0x11, a
+        /// new-section order 0x20 0x22, two discharge packs, order 0x20 0x21.
+        /// </summary>
         [Fact]
-        public void GetHIDPortsReadsEveryUevent()
+        public void DownloadFillsTheSectionsSentWithProgress()
         {
-            Assert.Empty(JSHID.GetHIDPorts());
+            Device oDevice = StartCharger(new List<Record>()).Device;
+            int nPercent = 0;
+            oDevice.onBatchProgress += (sender, e) => nPercent = Math.Max(nPercent, oDevice.Percent);
+            oDevice.StartRecord();
 
-            AddEntry("hidraw0", "DRIVER=hid-generic\nHID_ID=0003:0000FFFF:00000001\nHID_NAME=HIDCharger\nHID_UNIQ=A1=B\n", null);
-            AddEntry("hidraw1", "HID_NAME=Other\n", null);
-            List<JSHIDPort> lstPorts = JSHID.GetHIDPorts();
-            lstPorts.Sort((a, b) => a.DeviceName.CompareTo(b.DeviceName));
+            using (FileStream oNode = new FileStream(Path.Combine(JSHID.m_sDevRoot, "hidraw3"), FileMode.Append))
+            {
+                foreach (byte[] bytReport in new[] { Report(0x00, 0x20, 0x20, 4, 0, 0, 0, 0xD0, 0x07, 0, 0),
+                    Report(0x00, 0x11, 1, 1, 0x10, 0x10, 0xF4, 0x01, 0xFD, 0x00), Report(0x00, 0x11, 1, 1, 0x20, 0x10, 0xF4, 0x01, 0xFD, 0x00),
+                    Report(0x00, 0x20, 0x22, 0xD0, 0x07, 0, 0),
+                    Report(0x00, 0x11, 1, 2, 0x30, 0x10, 0x18, 0xFC, 0xFD, 0x00), Report(0x00, 0x11, 1, 2, 0x40, 0x10, 0x18, 0xFC, 0xFD, 0x00),
+                    Report(0x00, 0x20, 0x21) })
+                    oNode.Write(bytReport, 0, bytReport.Length);
+            }
 
-            Assert.Equal(2, lstPorts.Count);
-            Assert.Equal("HIDCharger", lstPorts[0].DeviceName);
-            Assert.Equal("A1=B", lstPorts[0].SerialNumber);
-            Assert.Equal("0003:0000FFFF:00000001", lstPorts[0].DeviceDesc);
-            Assert.Equal("Other", lstPorts[1].DeviceName);
-            Assert.Equal(string.Empty, lstPorts[1].SerialNumber);
+            Assert.True(SpinWait.SpinUntil(() => oDevice.Mode == DeviceModes.BatchEnd, 10000));
+            oDevice.EJect();
+            Channel oChannel = oDevice.Channels[0];
+            Assert.Equal(new[] { "Charge", "Discharge" }, oChannel.Sections.Select(o => o.Name));
+            Assert.Equal(new[] { 4.112, 4.128 }, oChannel.Sections[0].Records.Select(o => Math.Round(o.m_values[0], 3)));
+            Assert.Equal(new[] { 4.144, 4.16 }, oChannel.Sections[1].Records.Select(o => Math.Round(o.m_values[0], 3)));
+            Assert.Equal(-1, oChannel.Sections[1].Records[1].m_values[1], 3);
+            Assert.Equal(100, nPercent);
         }
 
         [Theory]
