@@ -124,6 +124,9 @@ namespace garnoTra.Dialogs
 
 		private void checkedListBox1_ItemCheck(object sender, ItemCheckEventArgs e)
 		{
+			// The ticks as they will be once this change is made.
+			int nChecked = checkedListBox1.CheckedItems.Count + (e.NewValue == CheckState.Checked ? 1 : 0) - (e.CurrentValue == CheckState.Checked ? 1 : 0);
+			btnOK.Enabled = (nChecked != 0);
 		}
 
 		private void btnOK_Click(object sender, EventArgs e)

@@ -263,7 +263,7 @@ namespace garnoTra.Tests
 
         /// <summary>
         /// Of the chargers SN1 (already set) and SN2 and the keyboard KB1, which has no device
-        /// configuration, SN2 and KB1 are offered and only SN2 is added.
+        /// configuration, SN2 and KB1 are offered and only SN2 is added; the dialog's OK follows its ticks.
         /// </summary>
         [Fact]
         public void NewlyAttachedHidDeviceIsOfferedAndAdded()
@@ -283,6 +283,16 @@ namespace garnoTra.Tests
             List<JSHIDPort> lstPorts = m_Form.GetNewlyPorts();
             lstPorts.Sort((a, b) => a.SerialNumber.CompareTo(b.SerialNumber));
             Assert.Equal(new[] { "KB1", "SN2" }, lstPorts.Select(o => o.SerialNumber));
+            // The dialog's OK is enabled while a device is ticked.
+            using (DlgNewlyDevice oDlg = new DlgNewlyDevice(new List<JSHIDPort> { lstPorts[1] }))
+            {
+                oDlg.Show();
+                CheckedListBox oList = Get<CheckedListBox>(oDlg, "checkedListBox1");
+                oList.SetItemChecked(0, false);
+                Assert.False(Get<Button>(oDlg, "btnOK").Enabled);
+                oList.SetItemChecked(0, true);
+                Assert.True(Get<Button>(oDlg, "btnOK").Enabled);
+            }
             m_Form.AddDevices(lstPorts);
             Assert.Equal(2, m_Config.DeviceSets.Count);
             Device oDevice = m_Config.DeviceSets[1].Device;
