@@ -135,7 +135,7 @@ namespace garnoTra.BLL
                 cur.Records.Clear();
             }
             Sections.Clear();
-
+            _CurrentSection = null;
         }
     }
 

@@ -176,8 +176,14 @@ namespace garnoTra.BLL
         {
             XmlSerializer xSer = new XmlSerializer(typeof(DeviceConfig));
             Stream writer = new System.IO.FileStream(sFileName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
-            xSer.Serialize(writer, this);
-            writer.Close();
+            try
+            {
+                xSer.Serialize(writer, this);
+            }
+            finally
+            {
+                writer.Close();
+            }
         }
 
 

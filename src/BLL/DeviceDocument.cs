@@ -140,8 +140,10 @@ namespace garnoTra.BLL
         {
             get
             {
-              
-                    return  m_Device.Mode;
+                // A document loaded from a file has no device, so it is in no download.
+                if (m_Device == null)
+                    return DeviceModes.Normal;
+                return  m_Device.Mode;
             }
         }
 
@@ -272,10 +274,17 @@ namespace garnoTra.BLL
         public JsFileOpenEnum Load(string sFileName)
         {
             FileStream oStream = new FileStream(sFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            BinaryReader oReader = new BinaryReader(oStream);
-            JsFileOpenEnum nRet = Read(oReader);
-            oStream.Close();
-            oStream.Dispose();
+            JsFileOpenEnum nRet;
+            try
+            {
+                BinaryReader oReader = new BinaryReader(oStream);
+                nRet = Read(oReader);
+            }
+            finally
+            {
+                oStream.Close();
+                oStream.Dispose();
+            }
             return nRet;
         }
 
@@ -321,11 +330,17 @@ namespace garnoTra.BLL
         public void Save(string sFileName)
         {
             FileStream oStream = new FileStream(sFileName, FileMode.Create, FileAccess.Write, FileShare.None);
-            BinaryWriter oWrier = new BinaryWriter(oStream);
-            this.Write(oWrier);
-            oWrier.Flush();
-            oStream.Close();
-            oStream.Dispose();
+            try
+            {
+                BinaryWriter oWrier = new BinaryWriter(oStream);
+                this.Write(oWrier);
+                oWrier.Flush();
+            }
+            finally
+            {
+                oStream.Close();
+                oStream.Dispose();
+            }
             m_FileName = sFileName;
             this.SetChangeedFlag(false);
         }

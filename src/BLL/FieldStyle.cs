@@ -85,6 +85,8 @@ namespace garnoTra.BLL
         /// </summary>
         public void ReadXml(System.Xml.XmlReader reader)
         {
+            // The reader stands on the wrapper element's start tag; this steps inside it.
+            reader.ReadStartElement();
             m_IsShow=bool.Parse(reader.ReadElementString());
             m_nThick = int.Parse(reader.ReadElementString());
            m_Color=Color.FromArgb(int.Parse(reader.ReadElementString()));

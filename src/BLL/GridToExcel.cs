@@ -15,46 +15,51 @@ namespace garnoTra.BLL
         {
             SmartExcel.cExcelFile caExcel = new SmartExcel.cExcelFile();
             caExcel.CreateFile(sFile);
-            caExcel.PrintGridLines = true;
-
-            SmartExcel.cExcelFile.MarginTypes ileftmargin = SmartExcel.cExcelFile.MarginTypes.xlLeftMargin;
-            SmartExcel.cExcelFile.MarginTypes itopmargin = SmartExcel.cExcelFile.MarginTypes.xlTopMargin;
-            SmartExcel.cExcelFile.MarginTypes irightmargin = SmartExcel.cExcelFile.MarginTypes.xlRightMargin;
-            SmartExcel.cExcelFile.MarginTypes ibotmargin = SmartExcel.cExcelFile.MarginTypes.xlBottomMargin;
-            double dblMargin = 1.5;
-            caExcel.SetMargin(ref ileftmargin, ref dblMargin);
-            caExcel.SetMargin(ref itopmargin, ref dblMargin);
-            caExcel.SetMargin(ref irightmargin, ref dblMargin);
-            caExcel.SetMargin(ref ibotmargin, ref dblMargin);
-
-            byte bytFirstCol = 1;
-            // Widths are set only for columns 1 to 12; columns past 12 keep the default width.
-            byte bytLastCol = 12;     //假设该excel文件最大的列数不大于12列。
-            short sWidth = 400;
-            caExcel.SetColumnWidth(ref bytFirstCol, ref bytLastCol, ref sWidth);
-
-            SetExcelColumns(oGrid, caExcel);
-            int nRow = 2;
-            // When AllowUserToAddRows is on, the grid's blank new row is written as well.
-            foreach (DataGridViewRow oRow in oGrid.Rows)
+            try
             {
-                int nCol = 1;
-                foreach (DataGridViewCell oCell in oRow.Cells)
-                {
-                    WriteValue(caExcel,
-                       SmartExcel.cExcelFile.ValueTypes.xlString,
-                       SmartExcel.cExcelFile.CellFont.xlPlain,
-                       SmartExcel.cExcelFile.CellAlignment.xlLeft,
-                       SmartExcel.cExcelFile.CellHiddenLocked.None,
-                       nRow,
-                       nCol,
-                       oCell.Value, 0);
-                    nCol++;
-                }
-                nRow++;
-            }
+                caExcel.PrintGridLines = true;
 
-            caExcel.CloseFile();
+                SmartExcel.cExcelFile.MarginTypes ileftmargin = SmartExcel.cExcelFile.MarginTypes.xlLeftMargin;
+                SmartExcel.cExcelFile.MarginTypes itopmargin = SmartExcel.cExcelFile.MarginTypes.xlTopMargin;
+                SmartExcel.cExcelFile.MarginTypes irightmargin = SmartExcel.cExcelFile.MarginTypes.xlRightMargin;
+                SmartExcel.cExcelFile.MarginTypes ibotmargin = SmartExcel.cExcelFile.MarginTypes.xlBottomMargin;
+                double dblMargin = 1.5;
+                caExcel.SetMargin(ref ileftmargin, ref dblMargin);
+                caExcel.SetMargin(ref itopmargin, ref dblMargin);
+                caExcel.SetMargin(ref irightmargin, ref dblMargin);
+                caExcel.SetMargin(ref ibotmargin, ref dblMargin);
+
+                byte bytFirstCol = 1;
+                // Widths are set only for columns 1 to 12; columns past 12 keep the default width.
+                byte bytLastCol = 12;     //假设该excel文件最大的列数不大于12列。
+                short sWidth = 400;
+                caExcel.SetColumnWidth(ref bytFirstCol, ref bytLastCol, ref sWidth);
+
+                SetExcelColumns(oGrid, caExcel);
+                int nRow = 2;
+                // When AllowUserToAddRows is on, the grid's blank new row is written as well.
+                foreach (DataGridViewRow oRow in oGrid.Rows)
+                {
+                    int nCol = 1;
+                    foreach (DataGridViewCell oCell in oRow.Cells)
+                    {
+                        WriteValue(caExcel,
+                           SmartExcel.cExcelFile.ValueTypes.xlString,
+                           SmartExcel.cExcelFile.CellFont.xlPlain,
+                           SmartExcel.cExcelFile.CellAlignment.xlLeft,
+                           SmartExcel.cExcelFile.CellHiddenLocked.None,
+                           nRow,
+                           nCol,
+                           oCell.Value, 0);
+                        nCol++;
+                    }
+                    nRow++;
+                }
+            }
+            finally
+            {
+                caExcel.CloseFile();
+            }
             return true;
         }
 
@@ -92,9 +97,7 @@ namespace garnoTra.BLL
             //去掉扩展名，换成xls
             System.IO.FileInfo fi = new System.IO.FileInfo(sFileName);
 
-            // Replace acts on every occurrence of the extension text in the full path, not just
-            // the end.
-            return fi.FullName.Replace(fi.Extension, ".xls");
+            return System.IO.Path.ChangeExtension(fi.FullName, ".xls");
 
         }
     }

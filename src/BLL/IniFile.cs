@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.Runtime.InteropServices;
 
@@ -74,9 +75,9 @@ namespace garnoTra.BLL
             StringBuilder temp = new StringBuilder(100);
             int i = GetPrivateProfileString(sSection, sKey, "", temp,
                 100, inipath);
-            // Parses using the current culture, so "1.5" fails where "," is the decimal separator.
+            // The files hold a point as the decimal separator, whatever the machine's culture.
             if (i > 0)
-                return float.Parse(temp.ToString());
+                return float.Parse(temp.ToString(), CultureInfo.InvariantCulture);
             else return 0;
         }
 

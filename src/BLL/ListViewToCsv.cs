@@ -11,38 +11,43 @@ namespace garnoTra.BLL
         public static bool ExportToCsv(ListView oListView, string sFileName)
         {
             FileStream fs = new FileStream(sFileName,FileMode.Create,FileAccess.Write,FileShare.None);
-            TextWriter tex = new StreamWriter(fs);
+            try
+            {
+                TextWriter tex = new StreamWriter(fs);
 
-            string s = string.Empty;
+                string s = string.Empty;
             
-            //列
-            for (int i = 0; i < oListView.Columns.Count; i++)
-            {
-                s += oListView.Columns[i].Text;
-                if (i < oListView.Columns.Count - 1)
-                    s += ",";
-            }
-            tex.WriteLine(s);
-
-            foreach (ListViewItem oItem in oListView.Items)
-            {
-                s = string.Empty;
+                //列
                 for (int i = 0; i < oListView.Columns.Count; i++)
                 {
-                    // Throws when an item has fewer sub-items than there are columns.
-                    s += oItem.SubItems[i].Text;
+                    s += oListView.Columns[i].Text;
                     if (i < oListView.Columns.Count - 1)
                         s += ",";
                 }
                 tex.WriteLine(s);
 
-            }
-            tex.Flush();
-            fs.Close();
-            fs.Dispose();
+                foreach (ListViewItem oItem in oListView.Items)
+                {
+                    s = string.Empty;
+                    for (int i = 0; i < oListView.Columns.Count; i++)
+                    {
+                        // Throws when an item has fewer sub-items than there are columns.
+                        s += oItem.SubItems[i].Text;
+                        if (i < oListView.Columns.Count - 1)
+                            s += ",";
+                    }
+                    tex.WriteLine(s);
 
-            // Returns false even when the whole file was written.
-            return false;
+                }
+                tex.Flush();
+            }
+            finally
+            {
+                fs.Close();
+                fs.Dispose();
+            }
+
+            return true;
 
         }
     }

@@ -11,48 +11,53 @@ namespace garnoTra.BLL
         {
             SmartExcel.cExcelFile caExcel = new SmartExcel.cExcelFile();
             caExcel.CreateFile(sFileName);
-            caExcel.PrintGridLines = false;
-
-            SmartExcel.cExcelFile.MarginTypes ileftmargin = SmartExcel.cExcelFile.MarginTypes.xlLeftMargin;
-            SmartExcel.cExcelFile.MarginTypes itopmargin = SmartExcel.cExcelFile.MarginTypes.xlTopMargin;
-            SmartExcel.cExcelFile.MarginTypes irightmargin = SmartExcel.cExcelFile.MarginTypes.xlRightMargin;
-            SmartExcel.cExcelFile.MarginTypes ibotmargin = SmartExcel.cExcelFile.MarginTypes.xlBottomMargin;
-            double dblMargin = 1.5;//设置页边距
-            caExcel.SetMargin(ref ileftmargin, ref dblMargin);
-            caExcel.SetMargin(ref itopmargin, ref dblMargin);
-            caExcel.SetMargin(ref irightmargin, ref dblMargin);
-            caExcel.SetMargin(ref ibotmargin, ref dblMargin);
-
-            byte bytFirstCol = 1;
-            // Cast to byte, so more than 255 columns wraps around.
-            byte bytLastCol = (byte)oListView.Columns.Count;
-            short sWidth = 800;//设置宽度
-            caExcel.SetColumnWidth(ref bytFirstCol, ref bytLastCol, ref sWidth);
-            //把列头写到excel
-            SetExcelColumns(oListView, caExcel);
-
-            // Item i goes to spreadsheet row i+2, because row 1 holds the header, e.g. the first
-            // item lands in row 2.
-            for (int i = 0; i < oListView.Items.Count; i++)
+            try
             {
-                WriteValue(caExcel,
-                    SmartExcel.cExcelFile.ValueTypes.xlString,
-                    SmartExcel.cExcelFile.CellFont.xlPlain,
-                    SmartExcel.cExcelFile.CellAlignment.xlRight,
-                    SmartExcel.cExcelFile.CellHiddenLocked.None,
-                    i + 2, 1,//+2，2是表示从第二行写excel，一般第一行都写表头。
-                    oListView.Items[i].SubItems[0].Text, 0);
-                for (int j = 1; j < oListView.Columns.Count; j++)
-                    WriteValue(caExcel,
-                         SmartExcel.cExcelFile.ValueTypes.xlString,
-                         SmartExcel.cExcelFile.CellFont.xlPlain,
-                         SmartExcel.cExcelFile.CellAlignment.xlRight,
-                         SmartExcel.cExcelFile.CellHiddenLocked.None,
-                         i + 2, j+1,
-                         oListView.Items[i].SubItems[j].Text, 0);
-            }
+                caExcel.PrintGridLines = false;
 
-            caExcel.CloseFile();
+                SmartExcel.cExcelFile.MarginTypes ileftmargin = SmartExcel.cExcelFile.MarginTypes.xlLeftMargin;
+                SmartExcel.cExcelFile.MarginTypes itopmargin = SmartExcel.cExcelFile.MarginTypes.xlTopMargin;
+                SmartExcel.cExcelFile.MarginTypes irightmargin = SmartExcel.cExcelFile.MarginTypes.xlRightMargin;
+                SmartExcel.cExcelFile.MarginTypes ibotmargin = SmartExcel.cExcelFile.MarginTypes.xlBottomMargin;
+                double dblMargin = 1.5;//设置页边距
+                caExcel.SetMargin(ref ileftmargin, ref dblMargin);
+                caExcel.SetMargin(ref itopmargin, ref dblMargin);
+                caExcel.SetMargin(ref irightmargin, ref dblMargin);
+                caExcel.SetMargin(ref ibotmargin, ref dblMargin);
+
+                byte bytFirstCol = 1;
+                // Cast to byte, so more than 255 columns wraps around.
+                byte bytLastCol = (byte)oListView.Columns.Count;
+                short sWidth = 800;//设置宽度
+                caExcel.SetColumnWidth(ref bytFirstCol, ref bytLastCol, ref sWidth);
+                //把列头写到excel
+                SetExcelColumns(oListView, caExcel);
+
+                // Item i goes to spreadsheet row i+2, because row 1 holds the header, e.g. the first
+                // item lands in row 2.
+                for (int i = 0; i < oListView.Items.Count; i++)
+                {
+                    WriteValue(caExcel,
+                        SmartExcel.cExcelFile.ValueTypes.xlString,
+                        SmartExcel.cExcelFile.CellFont.xlPlain,
+                        SmartExcel.cExcelFile.CellAlignment.xlRight,
+                        SmartExcel.cExcelFile.CellHiddenLocked.None,
+                        i + 2, 1,//+2，2是表示从第二行写excel，一般第一行都写表头。
+                        oListView.Items[i].SubItems[0].Text, 0);
+                    for (int j = 1; j < oListView.Columns.Count; j++)
+                        WriteValue(caExcel,
+                             SmartExcel.cExcelFile.ValueTypes.xlString,
+                             SmartExcel.cExcelFile.CellFont.xlPlain,
+                             SmartExcel.cExcelFile.CellAlignment.xlRight,
+                             SmartExcel.cExcelFile.CellHiddenLocked.None,
+                             i + 2, j+1,
+                             oListView.Items[i].SubItems[j].Text, 0);
+                }
+            }
+            finally
+            {
+                caExcel.CloseFile();
+            }
 
             return true;
         }

@@ -133,6 +133,7 @@ namespace garnoTra.BLL
 				g.DrawString(m_View.Columns[i].Text, m_fntHeader, b, area, oFormat);
                 pt.X += m_View.Columns[i].Width * 100 / dpiX;
 			}
+			oFormat.Dispose();
 
 			//Draw buttom Line
 			g.DrawLine(m_penDefault, rect.Left, rect.Bottom - 5, rect.Right, rect.Bottom - 5);
@@ -162,6 +163,7 @@ namespace garnoTra.BLL
                 CenterText(g, m_View.Items[nCurItem].SubItems[i].Text, f, b, area);
                 pt.X += m_View.Columns[i].Width * 100 / dpiX;
 			}
+			oFormat.Dispose();
 		}
 
 		/// <summary>

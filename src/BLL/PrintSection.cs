@@ -140,6 +140,7 @@ namespace garnoTra.BLL
 		{
             base.Dispose();
 			m_fntHeader.Dispose();
+			m_printListView.Dispose();
 			m_recordListView.Dispose();
             
 		}

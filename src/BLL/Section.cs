@@ -230,14 +230,14 @@ namespace garnoTra.BLL
             {
                 return this.lstRecords.Count - 1;
             }
-            // Returns whichever neighbour is closer, and the later one on a tie. If fTime exactly
-            // equals a record's time, the loop runs out and returns the last index.
+            // Returns whichever neighbour is closer, and the later one on a tie. A record whose time
+            // equals fTime is the closer one.
             for (int i = 0; i < lstRecords.Count; i++)
             {
                 float fOffset = Math.Abs(lstRecords[i].AbstractTime - fTime);
                 if (i < lstRecords.Count - 1)
                 {
-                    if ((fTime - lstRecords[i].AbstractTime) > 0 && (fTime - lstRecords[i + 1].AbstractTime) < 0)
+                    if ((fTime - lstRecords[i].AbstractTime) >= 0 && (fTime - lstRecords[i + 1].AbstractTime) < 0)
                     {
                         if (Math.Abs(fTime - lstRecords[i].AbstractTime) < Math.Abs(fTime - lstRecords[i + 1].AbstractTime))
                             return i;

@@ -119,6 +119,11 @@ namespace garnoTra.Tests
             AssertShown(oChannel, oChannel.Sections[0]);
             oChannel.Document.Reset();
             AssertShown(oChannel, null);
+            // Records after a reset open a new, listed section.
+            oChannel.AppendRecord(new Record { m_values = new float[5] });
+            oChannel.Document.Reset();
+            oChannel.AppendRecord(new Record { m_values = new float[5] });
+            AssertShown(oChannel, Assert.Single(oChannel.Sections));
         }
 
         /// <summary>
@@ -160,7 +165,7 @@ namespace garnoTra.Tests
             Get<ComboBox>("m_cbSections").SelectedIndex = 0;
             string sFile = Path.Combine(m_sRoot, "records.csv");
 
-            ListViewToCsv.ExportToCsv(Get<RecordListView>("m_RecordList"), sFile);
+            Assert.True(ListViewToCsv.ExportToCsv(Get<RecordListView>("m_RecordList"), sFile));
 
             Assert.Equal(new[] { "Time,Voltage,Current,Temperature,Power,Capacity", "0:00:00,0.000,0.000,0.0,0,0",
                 "0:00:02,4.200,1.500,25.3,6300,2" }, File.ReadAllLines(sFile));
@@ -358,6 +363,9 @@ namespace garnoTra.Tests
             DeviceListItemSetting oSet = Assert.Single(oSaved.DeviceSets.Cast<DeviceListItemSetting>());
             Assert.Equal("SerialCharger", oSet.FileName);
             Assert.Equal(5, oSet.FieldStyles.Count);
+            // A comment put into a saved style by hand leaves the settings readable.
+            File.WriteAllText(m_sConfigFile, File.ReadAllText(m_sConfigFile).Replace("<FieldStyle>", "<FieldStyle><!-- edited -->"));
+            Assert.Equal(oSet.FieldStyles.Select(o => o.Color), SysConfig.LoadFromFile(m_sConfigFile).DeviceSets.Cast<DeviceListItemSetting>().Single().FieldStyles.Select(o => o.Color));
         }
     }
 }

@@ -95,6 +95,8 @@ namespace garnoTra.Tests
             Assert.InRange(nIndex, 5, 6);
             oChart.Key(Keys.Right);
             Assert.Equal(nIndex + 1, oChannel.Sections[0].SelectedIndex);
+            // A time on a record finds that record.
+            Assert.Equal(5, oChannel.Sections[0].FindRecordByTime(10f));
         }
 
         [Theory]
