@@ -232,7 +232,8 @@ namespace garnoTra.BLL
         {
             if (IsRecording)
                 return;
-            if (ConnectionStatus == ConnectStatus.NotConnected)
+            if (ConnectionStatus == ConnectStatus.NotConnected || ConnectionStatus == ConnectStatus.ConnectionError
+                || ConnectionStatus == ConnectStatus.Upgrade)
                 return;
             ConnectionStatus = ConnectStatus.Recording;
             _IsRecording = true;
@@ -418,6 +419,7 @@ namespace garnoTra.BLL
                 switch (ConnectionStatus)
                 {
                     case ConnectStatus.Connected:
+                    case ConnectStatus.RecordingComplete:
                         sRet = "Connected";
                         break;
                     case ConnectStatus.ConnectionError:
@@ -428,6 +430,9 @@ namespace garnoTra.BLL
                         break;
                     case ConnectStatus.Recording:
                         sRet = "Recording...";
+                        break;
+                    case ConnectStatus.Upgrade:
+                        sRet = "Upgrading...";
                         break;
                 }
                 return sRet;

@@ -165,12 +165,12 @@ namespace garnoTra.BLL
 
                                     Interval = oRecv.TimeValue;
 
-                                    while (nPakCount < oRecv.RecordCount)
+                                    while (nPakCount < oRecv.RecordCount && m_hJSHIDLib.IsOpenHID)
                                     {
 
-                                        // A zero-length read retries without a pause, so this loop
-                                        // only exits on RecordCount data packets or an end-of-bulk
-                                        // packet.
+                                        // A zero-length read retries, so this loop only exits on
+                                        // RecordCount data packets, an end-of-bulk packet, or the
+                                        // device closed by unplugging or ejecting it.
                                         if (m_hJSHIDLib.Read(bytRead, bytRead.Length) != 0)
                                         {
                                             byte[] bytRecv1 = new byte[Config.HIDPakSize];
@@ -268,8 +268,8 @@ namespace garnoTra.BLL
             _BatchStatus = BatchStatusEnum.Cacheging;
             while (!oPkList.EOF)
             {
-                // TotalCount of zero throws here with a divide by zero.
-                Percent = oPkList.Count * 100 / oPkList.TotalCount;
+                if (oPkList.TotalCount != 0)
+                    Percent = oPkList.Count * 100 / oPkList.TotalCount;
                 Thread.Sleep(500);
             }
             _BatchStatus = BatchStatusEnum.Processing;

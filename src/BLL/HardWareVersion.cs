@@ -43,6 +43,7 @@ namespace garnoTra.BLL
                 return null;
             }
             HardWareVersionFile oRes = null;
+            Stream stream = null;
 
             WebClient oWeb = new WebClient();
             // Disables proxy lookup, so the request goes direct.
@@ -50,7 +51,7 @@ namespace garnoTra.BLL
 
             try
             {
-                Stream stream = oWeb.OpenRead(oUrl);
+                stream = oWeb.OpenRead(oUrl);
                 XmlSerializer oXmlSerializer = new XmlSerializer(typeof(HardWareVersionFile));
                 XmlReaderSettings oSettings = new XmlReaderSettings();
                 // DTDs are prohibited and external resolution is off, so the downloaded XML cannot
@@ -78,6 +79,9 @@ namespace garnoTra.BLL
             }
             finally
             {
+                // Also closes the stream when the read or the XML failed.
+                if (stream != null)
+                    stream.Close();
                 oWeb.Dispose();
             }
             return oRes;

@@ -5,8 +5,8 @@ using garnoTra.Protocol;
 namespace garnoTra.BLL
 {
     /// <summary>
-    /// Shared between the HID reader, which appends, and the pool thread, which indexes. Append and
-    /// the indexer take no lock, only Pop and Clear do.
+    /// Shared between the HID reader, which appends, and the pool thread, which indexes, so every
+    /// access to the list takes the lock.
     /// </summary>
     public class JSPakPool
     {
@@ -26,13 +26,16 @@ namespace garnoTra.BLL
         }
         public void Append(JSHidRecvPack oPak)
         {
-            _lstPaks.Add(oPak);
-            // Counts appends separately from the list, so it is not reduced by Pop or Clear.
-            ActCount ++;
+            lock (this)
+            {
+                _lstPaks.Add(oPak);
+                // Counts appends separately from the list, so it is not reduced by Pop or Clear.
+                ActCount ++;
+            }
         }
         public int Count
         {
-            get { return _lstPaks.Count; }
+            get { lock (this) { return _lstPaks.Count; } }
         }
         /// <summary>
         /// An index past the items received so far returns null instead of throwing.
@@ -41,10 +44,13 @@ namespace garnoTra.BLL
         {
             get
             {
-                if (n < _lstPaks.Count)
-                    return _lstPaks[n];
-                else
-                    return null;
+                lock (this)
+                {
+                    if (n < _lstPaks.Count)
+                        return _lstPaks[n];
+                    else
+                        return null;
+                }
             }
             
         }

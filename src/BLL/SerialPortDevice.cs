@@ -12,7 +12,7 @@ namespace garnoTra.BLL
     /// </summary>
     internal class SerialPortDevice : Device
     {
-        SerialPort m_SerialPort;
+        MyPort m_SerialPort;
 
         public SerialPortDevice(DeviceConfig oConfig, DeviceListItemSetting oSetting)
             : base(oConfig, oSetting)
@@ -74,6 +74,9 @@ namespace garnoTra.BLL
                     // The 100 ms timeout makes ReadLine return often enough for the loop to notice
                     // ejection.
                     m_SerialPort.ReadTimeout = 100;
+                    // A closed or hung-up port throws here, so the status is handled below before any
+                    // read.
+                    int nBytes = m_SerialPort.BytesToRead;
                 }
                 catch (Exception)
                 {
@@ -88,8 +91,9 @@ namespace garnoTra.BLL
                         ConnectionStatus = ConnectStatus.ConnectionError;
                         continue;
                     }
-                    else if (ConnectionStatus == ConnectStatus.NotConnected)
+                    else
                     {
+                        // NotConnected, ConnectionError (until recording stops) and Upgrade wait.
                         Thread.Sleep(500);
                     }
                     continue;
@@ -121,6 +125,8 @@ namespace garnoTra.BLL
                         DisConnect();
                         continue;
                     }
+                    // In any other status the port is closed, so the check above handles it.
+                    m_SerialPort.Close();
                 }
                 catch (Exception)
                 {
@@ -166,8 +172,12 @@ namespace garnoTra.BLL
                                 }
                                 catch (Exception)
                                 {
-                                    continue;
+                                    // The port failed or was closed: the download ends here.
+                                    break;
                                 }
+                                // A hung-up port reads nothing at once: the download ends here too.
+                                if (sData == string.Empty)
+                                    break;
                                 JSHidRecvPack oReceviedPak = new JSHidRecvPack(sData.Split(';'), this.Config);
                                 if (oReceviedPak.PakType != JsHIDPackTypes.Order)
                                 {
@@ -262,12 +272,13 @@ namespace garnoTra.BLL
 
             while (!oPakPool.EOF)
             {
-                Percent = oPakPool.Count * 100 / oPakPool.TotalCount;
+                if (oPakPool.TotalCount != 0)
+                    Percent = oPakPool.Count * 100 / oPakPool.TotalCount;
                 Thread.Sleep(500);
             }
             _BatchStatus = BatchStatusEnum.Processing;
-            // Polls the pool index until all TotalCount data packs are built; a null slot is
-            // polled again without moving on.
+            // Walks the pool index until all TotalCount data packs are built; a null slot is the
+            // end of the pool, as when the end order came before all of them.
             while ((!oPakPool.EOF) || (nGot != oPakPool.TotalCount))
             {
                 JSHidRecvPack oRecvedPak = oPakPool[nPoint];
@@ -294,6 +305,8 @@ namespace garnoTra.BLL
                         Percent = nGot * 100 / oPakPool.TotalCount;
                     }
                 }
+                else
+                    break;
             }
             oPakPool.IsComplete = true;
         }

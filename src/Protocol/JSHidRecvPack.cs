@@ -89,11 +89,10 @@ namespace garnoTra.Protocol
 
                     _Status = int.Parse(sPak[iNum2++]);
 
-                    // The emptiness check reads the token at TimeStampPos, but the parse takes the
-                    // next token in sequence. When that slot is blank, no token is consumed and
-                    // every later field shifts one position to the left.
-                    if (oCfg.TimeStampPos != -1 && sPak[oCfg.TimeStampPos] != string.Empty)
-                        _TimeStemp = long.Parse(sPak[iNum2++]);
+                    // An enabled time stamp takes the next token in sequence even when it is blank,
+                    // which leaves the time stamp at 0.
+                    if (oCfg.TimeStampPos != -1 && sPak[iNum2++] != string.Empty)
+                        _TimeStemp = long.Parse(sPak[iNum2 - 1]);
 
                     if (oCfg.IntervalPos != -1)
                         _TimeValue = int.Parse(sPak[iNum2++]);
@@ -122,7 +121,8 @@ namespace garnoTra.Protocol
                     Order = JsHIDOrders.ORDER_NONE;
                     if (sPak[0].StartsWith("$") && sPak[0].Length > 1)
                         sPak[0] = sPak[0].Substring(1);
-                    _Channel = int.Parse(sPak[oCfg.ChannelPos]);
+                    if (oCfg.ChannelPos != -1)
+                        _Channel = int.Parse(sPak[oCfg.ChannelPos]);
                     _Status = int.Parse(sPak[oCfg.LogStatePos]);
                     if (oCfg.TimeStampPos != -1 && sPak[oCfg.TimeStampPos] != string.Empty)
                         _TimeStemp = long.Parse(sPak[oCfg.TimeStampPos]);

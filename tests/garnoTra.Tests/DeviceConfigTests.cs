@@ -2,6 +2,8 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using garnoTra.BLL;
 using garnoTra.Protocol;
 using Xunit;
@@ -25,12 +27,12 @@ namespace garnoTra.Tests
         }
 
         /// <summary>
-        /// A serial pack is a "$..." line split at ";" as SerialPortDevice does; a HID pack is hex
+        /// A text pack is a "$..." line split at ";" as SerialPortDevice does; a HID pack is hex
         /// bytes padded to HIDPakSize as HIDDevice copies them out of a report.
         /// </summary>
         static JSHidRecvPack Pack(DeviceConfig oConfig, string sPack)
         {
-            if (oConfig.PortType == PortTypes.SerialPort)
+            if (sPack.StartsWith("$"))
                 return new JSHidRecvPack(sPack.Split(';'), oConfig);
             byte[] bytPack = new byte[oConfig.HIDPakSize];
             string[] sBytes = sPack.Split(' ');
@@ -59,15 +61,21 @@ namespace garnoTra.Tests
         /// <summary>
         /// The live record of a second pack of 4200 mV, 1500 mA, 25.3 °C on channel nChannel: Power
         /// is [0]*[1]*1000 mW and Capacity adds [1]*2000/3600 mAh per record. Neither layout
-        /// carries a time stamp or an interval, so those keep 0 and the 2000 ms default.
+        /// carries a time stamp or an interval, so those keep 0 and the 2000 ms default. A layout
+        /// without a channel column takes channel 1; a blank time stamp in a HID text line keeps its
+        /// column.
         /// </summary>
         [Theory]
-        [InlineData("SerialCharger", "$1;1;4200;1500;253", 1)]
-        [InlineData("HIDCharger", "00 10 02 01 68 10 DC 05 FD 00", 2)]
-        public void PackBecomesTheRecordTheDeviceAppends(string sName, string sPack, int nChannel)
+        [InlineData("SerialCharger", "$1;1;4200;1500;253", 1, 0, -1)]
+        [InlineData("HIDCharger", "00 10 02 01 68 10 DC 05 FD 00", 2, 2, -1)]
+        [InlineData("SerialCharger", "$9;1;4200;1500;253", 1, -1, -1)]
+        [InlineData("HIDCharger", "$1;1;;4200;1500;253", 1, 2, 2)]
+        public void PackBecomesTheRecordTheDeviceAppends(string sName, string sPack, int nChannel, int nChannelPos, int nTimeStampPos)
         {
             DeviceListItemSetting oSetting = Load(sName);
             Device oDevice = oSetting.Device;
+            oSetting.Config.ChannelPos = nChannelPos;
+            oSetting.Config.TimeStampPos = nTimeStampPos;
 
             for (int i = 0; i < 2; i++)
                 oDevice.AppendRecord(new Record(Pack(oSetting.Config, sPack), oSetting.Config.FieldConfiguration));
@@ -78,6 +86,31 @@ namespace garnoTra.Tests
             Assert.Equal(0, oRecord.TimeStmp);
             Assert.Equal(2000, oRecord.TimeValue);
             Assert.Equal(new[] { 4.2f, 1.5f, 25.3f, 6300f, 1.6667f }, oRecord.m_values.Select(f => (float)Math.Round(f, 4)));
+        }
+
+        /// <summary>
+        /// A download's worker ends on what the reader pooled: no records announced, or an end order
+        /// after 1 of 3.
+        /// </summary>
+        [Theory]
+        [InlineData("SerialCharger", 0, 0)]
+        [InlineData("HIDCharger", 0, 0)]
+        [InlineData("SerialCharger", 3, 1)]
+        public void DownloadWorkerEndsOnThePooledPacks(string sName, int nAnnounced, int nSent)
+        {
+            DeviceListItemSetting oSetting = Load(sName);
+            JSPakPool oPool = new JSPakPool(nAnnounced);
+            for (int i = 0; i < nSent; i++)
+                oPool.Append(Pack(oSetting.Config, "$1;1;4200;1500;253"));
+            Action<object> fnWorker = oSetting.Device is HIDDevice ? ((HIDDevice)oSetting.Device).ThreadEntryPool
+                : new Action<object>(((SerialPortDevice)oSetting.Device).ThreadEntryPool);
+
+            Task oWorker = Task.Run(() => fnWorker(oPool));
+            Thread.Sleep(100);
+            oPool.EOF = true;
+
+            Assert.True(oWorker.Wait(5000));
+            Assert.True(oPool.IsComplete);
         }
 
         /// <summary>

@@ -105,10 +105,13 @@ namespace garnoTra.Tests
 
         /// <summary>
         /// A download while recording: order 0x20 0x20 for 4 records at 2 s, two charge packs 0x11, a
-        /// new-section order 0x20 0x22, two discharge packs, order 0x20 0x21.
+        /// new-section order 0x20 0x22, two discharge packs, order 0x20 0x21. Unplugged after the
+        /// charge packs, the download ends.
         /// </summary>
-        [Fact]
-        public void DownloadFillsTheSectionsSentWithProgress()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DownloadFillsTheSectionsSentWithProgress(bool bUnplug)
         {
             Device oDevice = StartCharger(new List<Record>()).Device;
             int nPercent = 0;
@@ -121,18 +124,25 @@ namespace garnoTra.Tests
                     Report(0x00, 0x11, 1, 1, 0x10, 0x10, 0xF4, 0x01, 0xFD, 0x00), Report(0x00, 0x11, 1, 1, 0x20, 0x10, 0xF4, 0x01, 0xFD, 0x00),
                     Report(0x00, 0x20, 0x22, 0xD0, 0x07, 0, 0),
                     Report(0x00, 0x11, 1, 2, 0x30, 0x10, 0x18, 0xFC, 0xFD, 0x00), Report(0x00, 0x11, 1, 2, 0x40, 0x10, 0x18, 0xFC, 0xFD, 0x00),
-                    Report(0x00, 0x20, 0x21) })
+                    Report(0x00, 0x20, 0x21) }.Take(bUnplug ? 3 : 7))
                     oNode.Write(bytReport, 0, bytReport.Length);
+            }
+            if (bUnplug)
+            {
+                Assert.True(SpinWait.SpinUntil(() => oDevice.Mode == DeviceModes.BatchBegin, 5000));
+                File.Delete(Path.Combine(JSHID.m_sDevRoot, "hidraw3"));
             }
 
             Assert.True(SpinWait.SpinUntil(() => oDevice.Mode == DeviceModes.BatchEnd, 10000));
             oDevice.EJect();
+            Assert.Equal(100, nPercent);
+            if (bUnplug)
+                return;
             Channel oChannel = oDevice.Channels[0];
             Assert.Equal(new[] { "Charge", "Discharge" }, oChannel.Sections.Select(o => o.Name));
             Assert.Equal(new[] { 4.112, 4.128 }, oChannel.Sections[0].Records.Select(o => Math.Round(o.m_values[0], 3)));
             Assert.Equal(new[] { 4.144, 4.16 }, oChannel.Sections[1].Records.Select(o => Math.Round(o.m_values[0], 3)));
             Assert.Equal(-1, oChannel.Sections[1].Records[1].m_values[1], 3);
-            Assert.Equal(100, nPercent);
         }
 
         [Theory]
