@@ -50,6 +50,8 @@ namespace garnoTra.Controls
 			oDli.Device.onBatchProgress -= new EventHandler(Device_onBatchProgress);
 			oDli.Device.onTransModecChange -= new TransModeChange(Device_onTransModecChange);
 			oDli.Device.onConnectStatusChanged -= new ConnectStatusChanged(Device_onConnectStatusChanged);
+			oDli.Device.OnReadingData -= new ReadingData(Device_OnReadingData);
+			oDli.Device.onReadingComplete -= new ReadingComplete(Device_onReadingComplete);
 			
 			// The selection is cleared before removal, so listeners get null instead of an item
 			// that is leaving the list.
@@ -167,7 +169,7 @@ namespace garnoTra.Controls
 					if(dli.Device.ConnectionStatus != ConnectStatus.NotConnected)
 					{
 						m_selectedItem = dli;
-						dli.Selected = false;
+						dli.Selected = true;
 						Invalidate();
 						FireSelectionChanged(dli);
 					}
@@ -188,9 +190,10 @@ namespace garnoTra.Controls
 			//卸载以前已经绑定的设备
 			if(m_Items.Count>0)
 			{
-				foreach(object item in m_Items)
+				// Remove detaches every handler and lets go of the selection.
+				while(m_Items.Count>0)
 				{
-					((DeviceListItem)item).Device.OnDataArrival -= new DataArraival(Device_OnDataArrival);
+					Remove(m_Items[0]);
 				}
 			}
 

@@ -159,6 +159,7 @@ namespace garnoTra.Controls
 
 		public void ResetStyle()
 		{
+			FontFieldStyle.Dispose();
 			FontFieldStyle = new Font(DeviceSetting.Style.FontFace,DeviceSetting.Style.FonstSize,DeviceSetting.Style.FontStyle);         
 		}
 
@@ -279,6 +280,7 @@ namespace garnoTra.Controls
 				g.DrawString(sText,FontDeviceName,SystemBrushes.ControlDarkDark,
 					new RectangleF(rct.Left ,rct.Top,rct.Width,rct.Height),sf);
 			}
+			sf.Dispose();
 			
 			//绘制状态灯
 			Rectangle rctLight = new Rectangle(m_rctHeader.Right - 70+16,m_rctHeader.Top,70,m_rctHeader.Height);
@@ -287,8 +289,8 @@ namespace garnoTra.Controls
 			DrawSignalLight(g,rctLight);
 
 			//绘制每一个通道（从channel偏移开始）
-			int Top = rct.Bottom;
-			int Left = rct.Left;
+			int Top = m_rctHeader.Bottom;
+			int Left = m_rctHeader.Left;
 			for(int i=0;i< Device.Channels.Count;i++)
 			{	
 				Rectangle oRect = new Rectangle(Left,Top,rct.Width,RequiredChannelHeight);

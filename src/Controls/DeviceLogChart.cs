@@ -47,6 +47,7 @@ namespace garnoTra.Controls
                 // A null channel is ignored and the previous one stays bound.
                 if (value != null)
                 {
+                    CancelBindDocument();
                     m_Channel = value;
                     BindDocument(m_Channel);
                 }
@@ -100,9 +101,18 @@ namespace garnoTra.Controls
             m_Graph.Channel = oChannel;
 
 
-            // These handlers are added on every Channel assignment.
+            // These handlers are added on every Channel assignment, after CancelBindDocument
+            // removed them from the previous channel's document.
             oChannel.Document.OnProgress += new EventHandler(oDoc_OnProgress);
             oChannel.Document.OnDeviceModeChanged += new TransModeChange(oDoc_OnDeviceModeChanged);
+        }
+
+        private void CancelBindDocument()
+        {
+            if (m_Channel == null)
+                return;
+            m_Channel.Document.OnProgress -= new EventHandler(oDoc_OnProgress);
+            m_Channel.Document.OnDeviceModeChanged -= new TransModeChange(oDoc_OnDeviceModeChanged);
         }
 
         private void oDoc_OnDeviceModeChanged(object sender, DeviceModeEventArgs e)
@@ -451,6 +461,7 @@ namespace garnoTra.Controls
                 {
                     components.Dispose();
                 }
+                CancelBindDocument();
             }
 
             base.Dispose( disposing );

@@ -45,7 +45,8 @@ namespace garnoTra.Controls
             get { return m_Channel; }
             set
             {
-                // Null is stored but not bound.
+                // The old section is let go first. Null is stored but not bound.
+                Reset();
                 m_Channel = value;
                 if (m_Channel != null)
                 {
@@ -155,7 +156,8 @@ namespace garnoTra.Controls
             // Existing records are loaded before subscribing, so a new record is not appended
             // during the reload.
             BindRecords();
-            oSection.OndataArrival += new DataArraival(oSection_OndataArrival);
+            if (oSection != null)
+                oSection.OndataArrival += new DataArraival(oSection_OndataArrival);
         }
 
         private void BindColumns()
@@ -216,9 +218,10 @@ namespace garnoTra.Controls
         private void AppendRecord(Record oRecord,bool bScroll)
         {
             ListViewItem oItem = new ListViewItem();
-            // AbstractTime is in seconds. Above about 2,147,483 seconds the millisecond count no
+            // AbstractTime is in seconds, rounded to hundredths before it is split, so the fraction
+            // shown never rounds to 0 or 1. Above about 2,147,483 seconds the millisecond count no
             // longer fits an int.
-            TimeSpan oSpan = new TimeSpan(0, 0, 0, 0, (int)(oRecord.AbstractTime * 1000));
+            TimeSpan oSpan = new TimeSpan(0, 0, 0, 0, (int)Math.Round(oRecord.AbstractTime * 100) * 10);
             // Hours come from TotalHours, so they run past 24. For example, 3725.25 s shows
             // "1:02:05.25", and 90000 s shows "25:00:00".
             oItem.Text = string.Format("{0:#0}:{1:00}:{2:00}", (int)oSpan.TotalHours, oSpan.Minutes, oSpan.Seconds);
@@ -243,7 +246,7 @@ namespace garnoTra.Controls
         private void AppendRecord(Record oRecord,string SectionName,bool bScroll)
         {
             ListViewItem oItem = new ListViewItem();
-            TimeSpan oSpan = new TimeSpan(0, 0, 0, 0, (int)(oRecord.AbstractTime * 1000));
+            TimeSpan oSpan = new TimeSpan(0, 0, 0, 0, (int)Math.Round(oRecord.AbstractTime * 100) * 10);
             oItem.Text = string.Format("{0:#0}:{1:00}:{2:00}", (int)oSpan.TotalHours, oSpan.Minutes, oSpan.Seconds);
             if (oSpan.Milliseconds > 0)
             {
@@ -282,6 +285,7 @@ namespace garnoTra.Controls
                 {
                     components.Dispose();
                 }
+                CancelBindSection(m_Section);
             }
 
             base.Dispose(disposing);

@@ -106,9 +106,14 @@ namespace garnoTra.Tests
             Get<CheckBox>("m_chkAllSections").Checked = true;
             Assert.True(Get<DeviceLogChart>("m_Chart").IsAllSections);
             Assert.Equal(3, oRecords.Items.Count);
+            oRecords.Section = null;
+            Assert.Equal(3, oRecords.Items.Count);
             Get<CheckBox>("m_chkAllSections").Checked = false;
             oChannel.AppendSection(new Section(oChannel));
             AssertShown(oChannel, oChannel.Sections[2]);
+            // A table let go of its channel takes no more records of its section.
+            oRecords.Channel = null;
+            oChannel.AppendRecord(new Record { m_values = new float[5] });
 
             oDevice.ResetDocument();
             oChannel = oDevice.Channels[0];
@@ -161,6 +166,7 @@ namespace garnoTra.Tests
         {
             Channel oChannel = StartWithSerialCharger().Channels[0];
             oChannel.Sections[0].Records[1].m_values = new float[] { 4.2f, 1.5f, 25.3f, 6300f, 1.6667f };
+            oChannel.Sections[0].Records[1].AbstractTime = 59.996f;
             m_Form.ShowChannel(oChannel);
             Get<ComboBox>("m_cbSections").SelectedIndex = 0;
             string sFile = Path.Combine(m_sRoot, "records.csv");
@@ -168,7 +174,7 @@ namespace garnoTra.Tests
             Assert.True(ListViewToCsv.ExportToCsv(Get<RecordListView>("m_RecordList"), sFile));
 
             Assert.Equal(new[] { "Time,Voltage,Current,Temperature,Power,Capacity", "0:00:00,0.000,0.000,0.0,0,0",
-                "0:00:02,4.200,1.500,25.3,6300,2" }, File.ReadAllLines(sFile));
+                "0:01:00,4.200,1.500,25.3,6300,2" }, File.ReadAllLines(sFile));
         }
 
         /// <summary>
@@ -196,6 +202,11 @@ namespace garnoTra.Tests
                 Assert.Equal(new[] { "Time", "Voltage", "Temperature", "Power", "Capacity" }, oTable.Columns.Cast<ColumnHeader>().Select(o => o.Text));
                 Assert.Equal(new[] { "0:00:00", "4.200", "25.3", "6300", "2" }, oTable.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(o => o.Text));
             }
+            // The closed preview's tables take no more records from the device's thread.
+            Task oAppend = Task.Run(() => oChannel.AppendRecord(new Record { m_values = new float[5] }));
+            while (!oAppend.IsCompleted)
+                Application.DoEvents();
+            Assert.Null(oAppend.Exception);
         }
 
         /// <summary>
@@ -235,7 +246,8 @@ namespace garnoTra.Tests
                     oDlg.DialogResult = eResult;
                 };
                 oTimer.Start();
-                oFields.Items[1].Selected = true;
+                // The row double-clicked is styled, not the one selected.
+                oFields.Items[0].Selected = true;
                 Rectangle rc = oFields.Items[1].Bounds;
                 typeof(FieldListView).GetMethod("OnMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(oFields, new object[] { new MouseEventArgs(MouseButtons.Left, 2, rc.X + 5, rc.Y + rc.Height / 2, 0) });
@@ -247,6 +259,27 @@ namespace garnoTra.Tests
                 Assert.Equal(Color.Blue, oStyle.Color);
                 Assert.Equal(4, oStyle.Thick);
             }
+        }
+
+        /// <summary>
+        /// Painting selects the first online device and draws it selected; binding the list again
+        /// lets go of it.
+        /// </summary>
+        [Fact]
+        public void DeviceListSelectsTheFirstOnlineDeviceUntilBoundAgain()
+        {
+            Device oDevice = StartWithSerialCharger();
+            DeviceListCtrl oList = Get<DeviceListCtrl>("m_DeviceList");
+            oList.Items.Add(new DeviceListItem(m_Config.DeviceSets[0]));
+            oDevice.ConnectionStatus = ConnectStatus.Connected;
+            using (Bitmap oBmp = new Bitmap(10, 10))
+            using (Graphics g = Graphics.FromImage(oBmp))
+                typeof(DeviceListCtrl).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(oList, new object[] { new PaintEventArgs(g, Rectangle.Empty) });
+            Assert.True(oList.SelectedItem.Selected);
+
+            oList.Bind(new DeviceListItemSettingCollection());
+            Assert.Null(oList.SelectedDevice);
         }
 
         [Fact]
