@@ -263,7 +263,11 @@ namespace garnoTra
         {
             DlgPrintPreview oDlg = CreatePrintPreview();
             if (oDlg != null)
+            {
                 oDlg.ShowDialog(this);
+                // Disposing it detaches its hidden tables from the section.
+                oDlg.Dispose();
+            }
         }
         #endregion
 

@@ -285,29 +285,28 @@ namespace garnoTra.Controls
                 return;
 
             // The dialog starts from, and writes back to, the style of the item under the cursor.
-            using (DlgFieldStyle dlg = new DlgFieldStyle(hit.Item.SubItems[2].Tag as BLL.FieldStyle))
+            DlgFieldStyle dlg = new DlgFieldStyle(hit.Item.SubItems[2].Tag as BLL.FieldStyle);
+            if (dlg.ShowDialog(this) == DialogResult.OK)
             {
-                if (dlg.ShowDialog(this) == DialogResult.OK)
-                {
-                    BLL.FieldStyle oStyle = hit.Item.SubItems[2].Tag as BLL.FieldStyle;
-                    oStyle.IsShow = dlg.FieldVisible;
-                    oStyle.Color = dlg.FieldColor;
-                    oStyle.Thick = dlg.Thickness;
+                BLL.FieldStyle oStyle = hit.Item.SubItems[2].Tag as BLL.FieldStyle;
+                oStyle.IsShow = dlg.FieldVisible;
+                oStyle.Color = dlg.FieldColor;
+                oStyle.Thick = dlg.Thickness;
 
-                    // IsShow is already set from the dialog, so the guard stops OnItemChecked from
-                    // assigning it again.
-                    m_IsBinding = true;
-                    hit.Item.Checked = oStyle.IsShow;
-                    m_IsBinding = false;
-                    // Repaints the row so the new style line shows at once.
-                    this.RedrawItems(hit.Item.Index, hit.Item.Index, true);
-                    if (OnFieldStypeChanged != null)
-                    {
-                        // The sender is the changed FieldStyle, not this list.
-                        OnFieldStypeChanged(oStyle, new EventArgs());
-                    }
+                // IsShow is already set from the dialog, so the guard stops OnItemChecked from
+                // assigning it again.
+                m_IsBinding = true;
+                hit.Item.Checked = oStyle.IsShow;
+                m_IsBinding = false;
+                // Repaints the row so the new style line shows at once.
+                this.RedrawItems(hit.Item.Index, hit.Item.Index, true);
+                if (OnFieldStypeChanged != null)
+                {
+                    // The sender is the changed FieldStyle, not this list.
+                    OnFieldStypeChanged(oStyle, new EventArgs());
                 }
             }
+            dlg.Dispose();
             base.OnMouseDoubleClick(e);
         }
 
