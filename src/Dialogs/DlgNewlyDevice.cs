@@ -92,29 +92,31 @@ namespace garnoTra.Dialogs
 			{
 				return;
 			}
-			DlgDeviceInfo dlgDeviceInfo = new DlgDeviceInfo();
-			dlgDeviceInfo.SerialNumber = jSHIDPort.SerialNumber;
-			dlgDeviceInfo.Description = jSHIDPort.DeviceDesc;
-			DeviceConfig deviceConfig = DeviceConfig.FromFile("garnoTra.Device." + jSHIDPort.DeviceName + ".xml");
-			if (deviceConfig == null)
+			using (DlgDeviceInfo dlgDeviceInfo = new DlgDeviceInfo())
 			{
-				deviceConfig = DeviceConfig.FromFile(Application.StartupPath + "\\device\\" + jSHIDPort.DeviceName + ".xml");
+				dlgDeviceInfo.SerialNumber = jSHIDPort.SerialNumber;
+				dlgDeviceInfo.Description = jSHIDPort.DeviceDesc;
+				DeviceConfig deviceConfig = DeviceConfig.FromFile("garnoTra.Device." + jSHIDPort.DeviceName + ".xml");
 				if (deviceConfig == null)
 				{
-					// No details are shown without a configuration.
-					return;
+					deviceConfig = DeviceConfig.FromFile(Application.StartupPath + "\\device\\" + jSHIDPort.DeviceName + ".xml");
+					if (deviceConfig == null)
+					{
+						// No details are shown without a configuration.
+						return;
+					}
+					// The picture is taken from wherever the configuration was found.
+					dlgDeviceInfo.PictureName = Application.StartupPath + "\\device\\" + deviceConfig.PicPath;
 				}
-				// The picture is taken from wherever the configuration was found.
-				dlgDeviceInfo.PictureName = Application.StartupPath + "\\device\\" + deviceConfig.PicPath;
+				else
+				{
+					dlgDeviceInfo.PictureNameByRes = "garnoTra.Device." + deviceConfig.PicPath;
+				}
+				dlgDeviceInfo.DeviceName = deviceConfig.Name;
+				// Replaces the port's own description set above.
+				dlgDeviceInfo.Description = deviceConfig.Description;
+				dlgDeviceInfo.ShowDialog(this);
 			}
-			else
-			{
-				dlgDeviceInfo.PictureNameByRes = "garnoTra.Device." + deviceConfig.PicPath;
-			}
-			dlgDeviceInfo.DeviceName = deviceConfig.Name;
-			// Replaces the port's own description set above.
-			dlgDeviceInfo.Description = deviceConfig.Description;
-			dlgDeviceInfo.ShowDialog(this);
 		}
 
 		private void checkedListBox1_SelectedIndexChanged(object sender, EventArgs e)
@@ -131,10 +133,10 @@ namespace garnoTra.Dialogs
 
 		private void btnOK_Click(object sender, EventArgs e)
 		{
-			// With nothing ticked, the caller's list is left as it was.
+			// With nothing ticked, the caller's list is left empty.
+			m_lstPorts.Clear();
 			if (checkedListBox1.CheckedItems.Count != 0)
 			{
-				m_lstPorts.Clear();
 				foreach (JSHIDPort checkedItem in checkedListBox1.CheckedItems)
 				{
 					m_lstPorts.Add(checkedItem);

@@ -331,6 +331,15 @@ namespace garnoTra.Tests
                 oList.SetItemChecked(0, true);
                 Assert.True(Get<Button>(oDlg, "btnOK").Enabled);
             }
+            // OK over KB1 alone, with nothing listed to tick, leaves the caller nothing to add.
+            List<JSHIDPort> lstUnlisted = new List<JSHIDPort> { lstPorts[0] };
+            using (DlgNewlyDevice oDlg = new DlgNewlyDevice(lstUnlisted))
+            {
+                oDlg.Show();
+                Get<Button>(oDlg, "btnOK").PerformClick();
+                Assert.Equal(DialogResult.OK, oDlg.DialogResult);
+                Assert.Empty(lstUnlisted);
+            }
             m_Form.AddDevices(lstPorts);
             Assert.Equal(2, m_Config.DeviceSets.Count);
             Device oDevice = m_Config.DeviceSets[1].Device;
