@@ -114,9 +114,10 @@ namespace garnoTra.Dialogs {
             // Footer band is 0.3 inch tall below the margin line, inside the 1 inch bottom margin
             // set in Load. Far alignment puts the number at the right.
             RectangleF rcPageIndex = new RectangleF(rect.Left, rect.Bottom, rect.Width, 30);
-            StringFormat format = new StringFormat();
-            format.Alignment = StringAlignment.Far;
-            g.DrawString(m_CurPage.ToString(), m_fntFoot, Brushes.Black, rcPageIndex, format);
+            using (StringFormat format = new StringFormat()) {
+                format.Alignment = StringAlignment.Far;
+                g.DrawString(m_CurPage.ToString(), m_fntFoot, Brushes.Black, rcPageIndex, format);
+            }
         }
 
         private void printDocument1_QueryPageSettings(object sender, QueryPageSettingsEventArgs e) {
@@ -149,7 +150,7 @@ namespace garnoTra.Dialogs {
             
             ToolStripMenuItem item = sender as ToolStripMenuItem;
             item.Checked = true;
-            printPreviewControl1.Zoom = (double)float.Parse(item.Tag.ToString());
+            printPreviewControl1.Zoom = (double)float.Parse(item.Tag.ToString(), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private void mruZoomAuto_Click(object sender, EventArgs e) {
@@ -235,7 +236,7 @@ namespace garnoTra.Dialogs {
 
             // 初始化表头
             m_printHeader.Fields.Add(new PrintField(Properties.Resources.PrintFieldDevice, _document.DeviceName));
-            m_printHeader.Fields.Add(new PrintField(Properties.Resources.PrintFieldTime, System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss")));
+            m_printHeader.Fields.Add(new PrintField(Properties.Resources.PrintFieldTime, System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
             // Setting the index fires SelectedIndexChanged, which resets state and builds the
             // first preview.
             ddlSectionRange.SelectedIndex = 0;

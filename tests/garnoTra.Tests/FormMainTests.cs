@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -201,6 +202,13 @@ namespace garnoTra.Tests
                 ListView oTable = Get<ListView>(Get<List<PrintSection>>(oDlg, "m_lstPrintSections")[1], "m_recordListView");
                 Assert.Equal(new[] { "Time", "Voltage", "Temperature", "Power", "Capacity" }, oTable.Columns.Cast<ColumnHeader>().Select(o => o.Text));
                 Assert.Equal(new[] { "0:00:00", "4.200", "25.3", "6300", "2" }, oTable.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(o => o.Text));
+
+                // The 150% zoom in a culture with a decimal comma.
+                CultureInfo oCulture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try { Get<ToolStripMenuItem>(oDlg, "mruZoom150").PerformClick(); }
+                finally { Thread.CurrentThread.CurrentCulture = oCulture; }
+                Assert.Equal(1.5, Get<PrintPreviewControl>(oDlg, "printPreviewControl1").Zoom);
             }
             // The closed preview's tables take no more records from the device's thread.
             Task oAppend = Task.Run(() => oChannel.AppendRecord(new Record { m_values = new float[5] }));
