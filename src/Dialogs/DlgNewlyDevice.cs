@@ -92,31 +92,31 @@ namespace garnoTra.Dialogs
 			{
 				return;
 			}
-			using (DlgDeviceInfo dlgDeviceInfo = new DlgDeviceInfo())
+			DlgDeviceInfo dlgDeviceInfo = new DlgDeviceInfo();
+			dlgDeviceInfo.SerialNumber = jSHIDPort.SerialNumber;
+			dlgDeviceInfo.Description = jSHIDPort.DeviceDesc;
+			DeviceConfig deviceConfig = DeviceConfig.FromFile("garnoTra.Device." + jSHIDPort.DeviceName + ".xml");
+			if (deviceConfig == null)
 			{
-				dlgDeviceInfo.SerialNumber = jSHIDPort.SerialNumber;
-				dlgDeviceInfo.Description = jSHIDPort.DeviceDesc;
-				DeviceConfig deviceConfig = DeviceConfig.FromFile("garnoTra.Device." + jSHIDPort.DeviceName + ".xml");
+				deviceConfig = DeviceConfig.FromFile(Application.StartupPath + "\\device\\" + jSHIDPort.DeviceName + ".xml");
 				if (deviceConfig == null)
 				{
-					deviceConfig = DeviceConfig.FromFile(Application.StartupPath + "\\device\\" + jSHIDPort.DeviceName + ".xml");
-					if (deviceConfig == null)
-					{
-						// No details are shown without a configuration.
-						return;
-					}
-					// The picture is taken from wherever the configuration was found.
-					dlgDeviceInfo.PictureName = Application.StartupPath + "\\device\\" + deviceConfig.PicPath;
+					// No details are shown without a configuration.
+					dlgDeviceInfo.Dispose();
+					return;
 				}
-				else
-				{
-					dlgDeviceInfo.PictureNameByRes = "garnoTra.Device." + deviceConfig.PicPath;
-				}
-				dlgDeviceInfo.DeviceName = deviceConfig.Name;
-				// Replaces the port's own description set above.
-				dlgDeviceInfo.Description = deviceConfig.Description;
-				dlgDeviceInfo.ShowDialog(this);
+				// The picture is taken from wherever the configuration was found.
+				dlgDeviceInfo.PictureName = Application.StartupPath + "\\device\\" + deviceConfig.PicPath;
 			}
+			else
+			{
+				dlgDeviceInfo.PictureNameByRes = "garnoTra.Device." + deviceConfig.PicPath;
+			}
+			dlgDeviceInfo.DeviceName = deviceConfig.Name;
+			// Replaces the port's own description set above.
+			dlgDeviceInfo.Description = deviceConfig.Description;
+			dlgDeviceInfo.ShowDialog(this);
+			dlgDeviceInfo.Dispose();
 		}
 
 		private void checkedListBox1_SelectedIndexChanged(object sender, EventArgs e)

@@ -114,10 +114,10 @@ namespace garnoTra.Dialogs {
             // Footer band is 0.3 inch tall below the margin line, inside the 1 inch bottom margin
             // set in Load. Far alignment puts the number at the right.
             RectangleF rcPageIndex = new RectangleF(rect.Left, rect.Bottom, rect.Width, 30);
-            using (StringFormat format = new StringFormat()) {
-                format.Alignment = StringAlignment.Far;
-                g.DrawString(m_CurPage.ToString(), m_fntFoot, Brushes.Black, rcPageIndex, format);
-            }
+            StringFormat format = new StringFormat();
+            format.Alignment = StringAlignment.Far;
+            g.DrawString(m_CurPage.ToString(), m_fntFoot, Brushes.Black, rcPageIndex, format);
+            format.Dispose();
         }
 
         private void printDocument1_QueryPageSettings(object sender, QueryPageSettingsEventArgs e) {
