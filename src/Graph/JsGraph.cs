@@ -88,6 +88,7 @@ namespace garnoTra.Graph
                 garnoTra.BLL.DeviceDocument document = oChannel.Document;
 
                 m_Rulers.Clear();
+                m_SelectedRulerIndex = 0;
                 m_HashRulers.Clear();
                 Lines.Clear();
                 Reset();
@@ -115,56 +116,63 @@ namespace garnoTra.Graph
 
         public void Reset()
         {
-            for (int i = 0; i < m_Rulers.Count; i++)
-                m_Rulers[i].Reset();
-            m_TimeLine.Reset();
-            for (int i = 0; i < Lines.Count; i++)
-                Lines[i].Reset();
-            // Also unhooks the current section's events and clears m_Section.
-            CancelBindSection(Section);
+            lock (this)
+            {
+                for (int i = 0; i < m_Rulers.Count; i++)
+                    m_Rulers[i].Reset();
+                m_TimeLine.Reset();
+                for (int i = 0; i < Lines.Count; i++)
+                    Lines[i].Reset();
+                // Also unhooks the current section's events and clears m_Section.
+                CancelBindSection(Section);
+            }
         }
 
         protected void BindSection(garnoTra.BLL.Section oSection)
         {
-            Reset();
-            m_TimeLine.Channel = Channel;
-            m_TimeLine.IsAllSections = m_IsAllSections;
-            m_TimeLine.Section = oSection;
-
-            for (int i = 0; i < Channel.Document.Fields.Count; i++)
+            // Same lock as the data handler, which appends to these lists on a device thread.
+            lock (this)
             {
-                Ruler m_Ruler = m_HashRulers[Channel.Document.Fields[i].RulerName] as Ruler;
-                if (m_IsAllSections)
+                Reset();
+                m_TimeLine.Channel = Channel;
+                m_TimeLine.IsAllSections = m_IsAllSections;
+                m_TimeLine.Section = oSection;
+
+                for (int i = 0; i < Channel.Document.Fields.Count; i++)
                 {
-                    for (int iSec = 0; iSec < Channel.Sections.Count; iSec++)
+                    Ruler m_Ruler = m_HashRulers[Channel.Document.Fields[i].RulerName] as Ruler;
+                    if (m_IsAllSections)
                     {
-                        for (int iRecord = 0; iRecord < Channel.Sections[iSec].Records.Count; iRecord++)
+                        for (int iSec = 0; iSec < Channel.Sections.Count; iSec++)
                         {
-                            // In all-sections mode every section's records go into one line,
-                            // ordered by each record's AbstractTime.
-                            m_Ruler.AppendValue(Channel.Sections[iSec].Records[iRecord].m_values[i]);
-                            m_TimeLine.AppendValue(Channel.Sections[iSec].Records[iRecord]);
-                            Lines[i].Append(Channel.Sections[iSec].Records[iRecord].m_values[i], Channel.Sections[iSec].Records[iRecord].AbstractTime);
+                            for (int iRecord = 0; iRecord < Channel.Sections[iSec].Records.Count; iRecord++)
+                            {
+                                // In all-sections mode every section's records go into one line,
+                                // ordered by each record's AbstractTime.
+                                m_Ruler.AppendValue(Channel.Sections[iSec].Records[iRecord].m_values[i]);
+                                m_TimeLine.AppendValue(Channel.Sections[iSec].Records[iRecord]);
+                                Lines[i].Append(Channel.Sections[iSec].Records[iRecord].m_values[i], Channel.Sections[iSec].Records[iRecord].AbstractTime);
+                            }
                         }
                     }
-                }
-                else
-                {
-                    for (int iRecord = 0; iRecord < oSection.Records.Count; iRecord++)
+                    else
                     {
-                        m_Ruler.AppendValue(oSection.Records[iRecord].m_values[i]);
-                        m_TimeLine.AppendValue(oSection.Records[iRecord]);
-                        Lines[i].Append(oSection.Records[iRecord].m_values[i], oSection.Records[iRecord].AbstractTime);
+                        for (int iRecord = 0; iRecord < oSection.Records.Count; iRecord++)
+                        {
+                            m_Ruler.AppendValue(oSection.Records[iRecord].m_values[i]);
+                            m_TimeLine.AppendValue(oSection.Records[iRecord]);
+                            Lines[i].Append(oSection.Records[iRecord].m_values[i], oSection.Records[iRecord].AbstractTime);
+                        }
                     }
-                }
 
+                }
+                // Rulers and lines are filled before this check, so a null section still leaves a
+                // cleared graph.
+                if (oSection == null)
+                    return;
+                oSection.OndataArrival += new DataArraival(oSection_OndataArrival);
+                oSection.SelectedIndexChanged += new EventHandler(Section_SelectedIndexChanged);
             }
-            // Rulers and lines are filled before this check, so a null section still leaves a
-            // cleared graph.
-            if (oSection == null)
-                return;
-            oSection.OndataArrival += new DataArraival(oSection_OndataArrival);
-            oSection.SelectedIndexChanged += new EventHandler(Section_SelectedIndexChanged);
         }
         void Section_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -288,6 +296,7 @@ namespace garnoTra.Graph
                                         Section = Channel.Sections[i + 1];
                                         Section.SelectedIndex = 0;
                                         m_TimeLine.Section = Section;
+                                        iMove = 0;
                                         break;
                                     }
                                     else
@@ -331,6 +340,7 @@ namespace garnoTra.Graph
                                         Section = Channel.Sections[i - 1];
                                         Section.SelectedIndex = Channel.Sections[i - 1].Records.Count - 1;
                                         m_TimeLine.Section = Section;
+                                        iMove = 0;
                                         break;
                                     }
                                     else
@@ -381,11 +391,12 @@ namespace garnoTra.Graph
                 {
                     // Average time per record in this section, assuming even spacing. Example:
                     // first record at 10 s, last at 20 s, 11 records gives 1 s per record. A
-                    // section with one record divides by zero here.
+                    // section with one record has no spacing (NaN) and takes its only record.
                     float fOneTime = (Channel.Sections[iSection].Records[Channel.Sections[iSection].Records.Count - 1].AbstractTime - Channel.Sections[iSection].Records[0].AbstractTime) / (Channel.Sections[iSection].Records.Count - 1);
                     // Rounds to the nearest record; with 1 s spacing and first record at 10 s,
-                    // fTime 13.6 gives index 4.
-                    iRecord =  (int)((fTime - Channel.Sections[iSection].Records[0].AbstractTime) / fOneTime + 0.5f);
+                    // fTime 13.6 gives index 4. A time in the gap before this section takes its
+                    // first record.
+                    iRecord = (fOneTime > 0) ? Math.Max(0, (int)((fTime - Channel.Sections[iSection].Records[0].AbstractTime) / fOneTime + 0.5f)) : 0;
                     break;
                 }
             }
@@ -654,6 +665,7 @@ namespace garnoTra.Graph
                         // column.
                         SizeF oStringSize = g.MeasureString(strMax, FontText, 500, strFormat);
                         strFormat.Dispose();
+                        FontText.Dispose();
 
                         foreach (BiaoZhu oBiaoZhu in liBiaoZhu)
                         {
@@ -666,6 +678,7 @@ namespace garnoTra.Graph
                         foreach (BiaoZhu oBiaoZhu in SortBiaoZhu(liBiaoZhu))
                         {
                             oBiaoZhu.Draw(g);
+                            oBiaoZhu.Dispose();
                         }
                     }
                 }
@@ -708,6 +721,7 @@ namespace garnoTra.Graph
                             oBiaoZhu.Move(new Rectangle((int)x - oBiaoZhu.GetStringWidth(g), m_WorkArea.Bottom - 20, oBiaoZhu.GetStringWidth(g), 20));
                             oBiaoZhu.Draw(g);
                         }
+                        oBiaoZhu.Dispose();
 
                         SolidBrush oBrush = new SolidBrush(Color.FromArgb(128, Color.LightGray));
                         Pen p = new Pen(Color.Blue, 0.5f);
@@ -733,14 +747,14 @@ namespace garnoTra.Graph
         private List<BiaoZhu> SortBiaoZhu(List<BiaoZhu> oLst)
         {
             List<BiaoZhu> liNew = new List<BiaoZhu>();
-            // The first label is seeded here and inserted again by the loop, so it appears twice
-            // in the result.
+            // The first label is seeded here and the loop inserts the others.
             if (oLst.Count > 0)
                 liNew.Add(oLst[0]);
             else
                 return oLst;
-            foreach (BiaoZhu oBiaoZhu in oLst)
+            for (int n = 1; n < oLst.Count; n++)
             {
+                BiaoZhu oBiaoZhu = oLst[n];
                 int i = liNew.Count-1;
                 while (oBiaoZhu.Org.Y < liNew[i].Org.Y)
                 {
@@ -898,8 +912,12 @@ namespace garnoTra.Graph
             if (m_dScalY * dScalTmpY >= 1000)
             {
                 dScalTmpY = 1000 / m_dScalY;
+                m_dScalY = 1000;
             }
-            m_dScalY = (double)m_VirtualRect.Height / (double)rc.Height;
+            else
+            {
+                m_dScalY = (double)m_VirtualRect.Height / (double)rc.Height;
+            }
             
             int x=rc.X-m_VirtualRect.X;
             int y=rc.Y-m_VirtualRect.Y;
@@ -1013,6 +1031,7 @@ namespace garnoTra.Graph
 
         public void Dispose()
         {
+            FontText.Dispose();
         }
     }
 }

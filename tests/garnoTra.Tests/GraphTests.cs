@@ -22,6 +22,7 @@ namespace garnoTra.Tests
             public void PaintTo(Graphics g) { OnPaint(new PaintEventArgs(g, ClientRectangle)); }
             public void DoubleClickAt(int x, int y) { OnMouseDoubleClick(new MouseEventArgs(MouseButtons.Left, 2, x, y, 0)); }
             public void Key(Keys eKey) { OnKeyDown(new KeyEventArgs(eKey)); }
+            public void PressAt(int x, int y) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
         }
 
         /// <summary>
@@ -97,6 +98,32 @@ namespace garnoTra.Tests
             Assert.Equal(nIndex + 1, oChannel.Sections[0].SelectedIndex);
             // A time on a record finds that record.
             Assert.Equal(5, oChannel.Sections[0].FindRecordByTime(10f));
+
+            // Each value label is drawn once: no pixel holds its half-transparent fill laid twice.
+            Bitmap bmpTwice = new Bitmap(1, 1);
+            using (Graphics g = Graphics.FromImage(bmpTwice))
+            using (Brush oFill = new SolidBrush(Color.FromArgb(128, Color.LightGray)))
+            {
+                g.FillRectangle(SystemBrushes.Info, 0, 0, 1, 1);
+                g.FillRectangle(oFill, 0, 0, 1, 1);
+                g.FillRectangle(oFill, 0, 0, 1, 1);
+            }
+            int nTwice = bmpTwice.GetPixel(0, 0).ToArgb();
+            bmp = new Bitmap(rc.Width, rc.Height);
+            using (Graphics g = Graphics.FromImage(bmp))
+                oChart.PaintTo(g);
+            for (int x = 55; x < rc.Width - 55; x++)
+                for (int y = 0; y < rc.Height; y++)
+                    Assert.NotEqual(nTwice, bmp.GetPixel(x, y).ToArgb());
+
+            // With the right ruler selected, a channel of one field still paints.
+            oChart.PressAt(rc.Width - 20, nMiddle);
+            DeviceConfig oConfig = new DeviceConfig();
+            oConfig.Fields.Add(new Field { Name = "Voltage", Units = "V", Factor = 0.01f });
+            oChart.Channel = new Device(oConfig, new DeviceListItemSetting()).Channels[0];
+            using (Graphics g = Graphics.FromImage(bmp))
+                oChart.PaintTo(g);
+            bmp.Dispose();
         }
 
         [Theory]
@@ -165,6 +192,27 @@ namespace garnoTra.Tests
             oGraph.OnMouseDoubleClick(new MouseEventArgs(MouseButtons.Left, 2, 55, 150, 0));
             Assert.Same(oChannel.Sections[0], oGraph.Section);
             Assert.Equal(0, oChannel.Sections[0].SelectedIndex);
+
+            // Right from the last record goes to the next section's first, Left back again.
+            oChannel.Sections[0].SelectedIndex = 10;
+            oGraph.OnKeyDown(new KeyEventArgs(Keys.Right));
+            Assert.Same(oChannel.Sections[1], oGraph.Section);
+            Assert.Equal(0, oChannel.Sections[1].SelectedIndex);
+            oGraph.OnKeyDown(new KeyEventArgs(Keys.Left));
+            Assert.Same(oChannel.Sections[0], oGraph.Section);
+            Assert.Equal(10, oChannel.Sections[0].SelectedIndex);
+
+            // A double click in the gap (40 to 60 s) before a section selects its first record,
+            // never an index outside it.
+            oChannel.AppendSection(new Section(oChannel));
+            oChannel.AppendRecord(new Record { TimeStmp = 60000, m_values = new float[] { 4f, 1f } });
+            oChannel.AppendRecord(new Record { TimeStmp = 62000, m_values = new float[] { 4f, 1f } });
+            oGraph.Channel = oChannel;
+            foreach (Section oSection in oChannel.Sections)
+                oSection.SelectedIndexChanged += (s, e) => Assert.InRange(((Section)s).SelectedIndex, -1, ((Section)s).Records.Count - 1);
+            oGraph.OnMouseDoubleClick(new MouseEventArgs(MouseButtons.Left, 2, 55 + 44 * 499 / 62, 150, 0));
+            Assert.Same(oChannel.Sections[2], oGraph.Section);
+            Assert.Equal(0, oChannel.Sections[2].SelectedIndex);
         }
     }
 }
