@@ -296,7 +296,10 @@ namespace garnoTra.Graph
                                         Section = Channel.Sections[i + 1];
                                         Section.SelectedIndex = 0;
                                         m_TimeLine.Section = Section;
+                                        // The index is set; one the section already held
+                                        // raises no change, so repaint here.
                                         iMove = 0;
+                                        Invalidate();
                                         break;
                                     }
                                     else
@@ -341,6 +344,7 @@ namespace garnoTra.Graph
                                         Section.SelectedIndex = Channel.Sections[i - 1].Records.Count - 1;
                                         m_TimeLine.Section = Section;
                                         iMove = 0;
+                                        Invalidate();
                                         break;
                                     }
                                     else
