@@ -296,8 +296,8 @@ namespace garnoTra.Graph
                                         Section = Channel.Sections[i + 1];
                                         Section.SelectedIndex = 0;
                                         m_TimeLine.Section = Section;
-                                        // The index is set; one the section already held
-                                        // raises no change, so repaint here.
+                                        // The index is set already; an index the section
+                                        // held before raises no change, so this repaints.
                                         iMove = 0;
                                         Invalidate();
                                         break;
@@ -694,9 +694,9 @@ namespace garnoTra.Graph
                     if (x >= m_WorkArea.Left && x <= m_WorkArea.Right)
                     {
                         BiaoZhu oBiaoZhu = new BiaoZhu(m_Ctrl, new Point((int)x, m_WorkArea.Bottom));
-                        // AbstractTime is in seconds; turned into milliseconds here for
-                        // formatting.
-                        TimeSpan oSp = new TimeSpan(0, 0, 0, 0, (int)(m_Section.SelectedRecord.AbstractTime*1000));
+                        // AbstractTime is in seconds; rounded to hundredths and turned into
+                        // milliseconds here for formatting, so the fraction never rounds to 0 or 1.
+                        TimeSpan oSp = new TimeSpan(0, 0, 0, 0, (int)Math.Round(m_Section.SelectedRecord.AbstractTime*100)*10);
 
                         String strXTime = String.Empty;
                         // Format is h:mm:ss past an hour, m:ss past a minute, else whole seconds.

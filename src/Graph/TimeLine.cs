@@ -109,7 +109,7 @@ namespace garnoTra.Graph
         /// </summary>
         private static string FormatTime(double dTime)
         {
-            TimeSpan oSpan = new TimeSpan(0, 0, 0, 0, (int)Math.Round(dTime * 1000));
+            TimeSpan oSpan = new TimeSpan(0, 0, 0, 0, (int)Math.Round(dTime * 100) * 10);
             string sText = string.Format("{0:#0}:{1:00}:{2:00}", (int)oSpan.TotalHours, oSpan.Minutes, oSpan.Seconds);
             if (oSpan.Milliseconds > 0)
                 sText += ((float)oSpan.Milliseconds / 1000).ToString("#0.##").Replace("0.", ".");
