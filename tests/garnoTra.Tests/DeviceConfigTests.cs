@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using garnoTra.BLL;
 using garnoTra.Protocol;
 using Xunit;
@@ -102,14 +101,14 @@ namespace garnoTra.Tests
             JSPakPool oPool = new JSPakPool(nAnnounced);
             for (int i = 0; i < nSent; i++)
                 oPool.Append(Pack(oSetting.Config, "$1;1;4200;1500;253"));
-            Action<object> fnWorker = oSetting.Device is HIDDevice ? ((HIDDevice)oSetting.Device).ThreadEntryPool
-                : new Action<object>(((SerialPortDevice)oSetting.Device).ThreadEntryPool);
+            Thread oWorker = new Thread(oSetting.Device is HIDDevice ? ((HIDDevice)oSetting.Device).ThreadEntryPool
+                : new ParameterizedThreadStart(((SerialPortDevice)oSetting.Device).ThreadEntryPool));
 
-            Task oWorker = Task.Run(() => fnWorker(oPool));
+            oWorker.Start(oPool);
             Thread.Sleep(100);
             oPool.EOF = true;
 
-            Assert.True(oWorker.Wait(5000));
+            Assert.True(oWorker.Join(5000));
             Assert.True(oPool.IsComplete);
         }
 
