@@ -60,9 +60,6 @@ namespace garnoTra.BLL
                 oSettings.XmlResolver = null;
                 XmlReader oReader = XmlReader.Create(stream, oSettings);
                 oRes = (HardWareVersionFile)oXmlSerializer.Deserialize(oReader);
-                
-                stream.Close();
-                
             }
             catch (WebException)
             {
@@ -79,7 +76,7 @@ namespace garnoTra.BLL
             }
             finally
             {
-                // Also closes the stream when the read or the XML failed.
+                // Closes the stream whether or not the read and the XML succeeded.
                 if (stream != null)
                     stream.Close();
                 oWeb.Dispose();

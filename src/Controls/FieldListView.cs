@@ -285,10 +285,10 @@ namespace garnoTra.Controls
                 return;
 
             // The dialog starts from, and writes back to, the style of the item under the cursor.
-            DlgFieldStyle dlg = new DlgFieldStyle(hit.Item.SubItems[2].Tag as BLL.FieldStyle);
+            BLL.FieldStyle oStyle = hit.Item.SubItems[2].Tag as BLL.FieldStyle;
+            DlgFieldStyle dlg = new DlgFieldStyle(oStyle);
             if (dlg.ShowDialog(this) == DialogResult.OK)
             {
-                BLL.FieldStyle oStyle = hit.Item.SubItems[2].Tag as BLL.FieldStyle;
                 oStyle.IsShow = dlg.FieldVisible;
                 oStyle.Color = dlg.FieldColor;
                 oStyle.Thick = dlg.Thickness;
