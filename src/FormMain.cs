@@ -90,18 +90,18 @@ namespace garnoTra
         /// </summary>
         private void BindEvents(bool bBind)
         {
-            NewSectionEventhander oNewSection = new NewSectionEventhander(Channel_onNewSevtion);
+            NewSectionEventHandler oNewSection = new NewSectionEventHandler(Channel_onNewSection);
             EventHandler oReset = new EventHandler(Document_Reset);
             TransModeChange oModeChanged = new TransModeChange(Document_OnDeviceModeChanged);
             if (bBind)
             {
-                m_Channel.onNewSevtion += oNewSection;
+                m_Channel.onNewSection += oNewSection;
                 m_Channel.Document.OnDocumentReset += oReset;
                 m_Channel.Document.OnDeviceModeChanged += oModeChanged;
             }
             else
             {
-                m_Channel.onNewSevtion -= oNewSection;
+                m_Channel.onNewSection -= oNewSection;
                 m_Channel.Document.OnDocumentReset -= oReset;
                 m_Channel.Document.OnDeviceModeChanged -= oModeChanged;
             }
@@ -124,11 +124,11 @@ namespace garnoTra
                 m_RecordList.Section = oSection;
         }
 
-        private void Channel_onNewSevtion(object sender, NewSectionEventArgs e)
+        private void Channel_onNewSection(object sender, NewSectionEventArgs e)
         {
             if (this.InvokeRequired)
             {
-                this.BeginInvoke(new NewSectionEventhander(Channel_onNewSevtion), new object[] { sender, e });
+                this.BeginInvoke(new NewSectionEventHandler(Channel_onNewSection), new object[] { sender, e });
                 return;
             }
             if (sender == m_Channel)

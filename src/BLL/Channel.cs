@@ -34,7 +34,7 @@ namespace garnoTra.BLL
         public Section _CurrentSection = null;
         List<Section> lstSections = new List<Section>();
 
-        public event NewSectionEventhander onNewSevtion;
+        public event NewSectionEventHandler onNewSection;
         public Channel(DeviceDocument oDoc, int nChannelNo)
         {
             m_Device = oDoc.Device;
@@ -59,7 +59,7 @@ namespace garnoTra.BLL
             }
             _CurrentSection.AppendRecord(oRecord);
             // Every appended record marks the document as changed.
-            Document.SetChangeedFlag(true);
+            Document.SetChangedFlag(true);
 
         }
 
@@ -72,9 +72,9 @@ namespace garnoTra.BLL
             oSection.Document = Document;
             // Raised only after the section is in the list and its Index is set, so handlers can
             // read both.
-            if (onNewSevtion != null)
+            if (onNewSection != null)
             {
-                onNewSevtion(this, new NewSectionEventArgs(oSection));
+                onNewSection(this, new NewSectionEventArgs(oSection));
             }
             return oSection;
         }

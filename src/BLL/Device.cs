@@ -11,8 +11,8 @@ namespace garnoTra.BLL
     /// </summary>
     public class Device
     {
-        public event DataArraival OnDataArrival;
-        public event TransModeChange onTransModecChange;
+        public event DataArrival OnDataArrival;
+        public event TransModeChange onTransModeChange;
         public event EventHandler onBatchProgress;
         public event ConnectStatusChanged onConnectStatusChanged;
         public event EventHandler onDocumentReset;
@@ -329,7 +329,7 @@ namespace garnoTra.BLL
         /// 下载程序
         /// </summary>
         /// <returns></returns>
-        public virtual bool DownloadPrograme()
+        public virtual bool DownloadProgram()
         {
             return false;
         }
@@ -337,7 +337,7 @@ namespace garnoTra.BLL
         /// 上载设置
         /// </summary>
         /// <returns></returns>
-        public virtual bool UploadPrograme()
+        public virtual bool UploadProgram()
         {
             return false;
         }
@@ -511,7 +511,7 @@ namespace garnoTra.BLL
             // EJect interrupts the thread to wake it from a wait; that ends the thread.
             try
             {
-                TheadEntryInternal();
+                ThreadEntryInternal();
             }
             catch (ThreadInterruptedException)
             {
@@ -520,15 +520,15 @@ namespace garnoTra.BLL
         /// <summary>
         /// Each subclass must override this. The base version throws on the worker thread.
         /// </summary>
-        protected virtual void TheadEntryInternal()
+        protected virtual void ThreadEntryInternal()
         {
             throw new Exception("ThreadEntryNotImplented");
         }
         protected void FireModeChanged(DeviceModes oMode)
         {
-            if (this.onTransModecChange != null)
+            if (this.onTransModeChange != null)
             {
-                onTransModecChange(this, new DeviceModeEventArgs(this, oMode));
+                onTransModeChange(this, new DeviceModeEventArgs(this, oMode));
             }
         }
 

@@ -43,7 +43,7 @@ namespace garnoTra.BLL
                 return m_bChanged;
             }
         }
-        public void SetChangeedFlag(bool bFlag)
+        public void SetChangedFlag(bool bFlag)
         {
             m_bChanged = bFlag;
         }
@@ -57,7 +57,7 @@ namespace garnoTra.BLL
         public const int JsFileVersion = 256;
         public event EventHandler OnProgress;
         public event TransModeChange OnDeviceModeChanged;
-        public event NewSectionEventhander onNewSevtion;
+        public event NewSectionEventHandler onNewSection;
         public event EventHandler OnDocumentReset;
         private string m_FileName = string.Empty;
         public bool IsFromFile = false;
@@ -104,22 +104,22 @@ namespace garnoTra.BLL
             {
                 Channel oChannel = new Channel(this, n + 1);
                 this.m_Channels.Add(oChannel);
-                this.m_Channels[n].onNewSevtion += new NewSectionEventhander(DeviceDocument_onNewSevtion);
+                this.m_Channels[n].onNewSection += new NewSectionEventHandler(DeviceDocument_onNewSection);
               
             }
-            m_Device.onTransModecChange += new TransModeChange(m_Device_onTransModecChange);
+            m_Device.onTransModeChange += new TransModeChange(m_Device_onTransModeChange);
             m_Device.onBatchProgress += new EventHandler(m_Device_onBatchProgress);
         }
 
       
       
 
-        void DeviceDocument_onNewSevtion(object sender, NewSectionEventArgs e)
+        void DeviceDocument_onNewSection(object sender, NewSectionEventArgs e)
         {
-            if (onNewSevtion != null)
-                onNewSevtion(sender, e);
+            if (onNewSection != null)
+                onNewSection(sender, e);
             // Any new section marks the document as unsaved.
-            SetChangeedFlag(true);
+            SetChangedFlag(true);
         }
 
         void m_Device_onBatchProgress(object sender, EventArgs e)
@@ -127,7 +127,7 @@ namespace garnoTra.BLL
             this.Percent = m_Device.Percent;
         }
 
-        void m_Device_onTransModecChange(object sender, DeviceModeEventArgs e)
+        void m_Device_onTransModeChange(object sender, DeviceModeEventArgs e)
         {
             if (OnDeviceModeChanged != null)
             {
@@ -147,7 +147,7 @@ namespace garnoTra.BLL
             }
         }
 
-        public void AppEndRecord(Record oRecord)
+        public void AppendRecord(Record oRecord)
         {
             this.m_Records.Add(oRecord);
         }
@@ -342,7 +342,7 @@ namespace garnoTra.BLL
                 oStream.Dispose();
             }
             m_FileName = sFileName;
-            this.SetChangeedFlag(false);
+            this.SetChangedFlag(false);
         }
 
         /// <summary>

@@ -55,9 +55,9 @@ namespace garnoTra.BLL
 
     public delegate void ConnectStatusChanged(object sender, DeviceStatusEventArgs e);
 
-    public delegate void DataArraival(object sender, DeviceRecordEventArgs e);
+    public delegate void DataArrival(object sender, DeviceRecordEventArgs e);
 
-    public delegate void NewSectionEventhander(object sender, NewSectionEventArgs e);
+    public delegate void NewSectionEventHandler(object sender, NewSectionEventArgs e);
 
     public delegate void ReadingComplete(object sender, EventArgs e);
 

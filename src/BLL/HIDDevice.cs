@@ -70,7 +70,7 @@ namespace garnoTra.BLL
         /// Worker loop: reconnects once per second while not connected, otherwise reads packets
         /// until the device is ejected.
         /// </summary>
-        override protected void TheadEntryInternal()
+        override protected void ThreadEntryInternal()
         {
             while (!EJected)
             {

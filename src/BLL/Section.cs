@@ -36,7 +36,7 @@ namespace garnoTra.BLL
         }
 
 
-        public event DataArraival OndataArrival;
+        public event DataArrival OnDataArrival;
 
         int _Index = 0;
         public int Index
@@ -207,9 +207,9 @@ namespace garnoTra.BLL
             if (Document == null)
                 return;
 
-            if (OndataArrival != null)
+            if (OnDataArrival != null)
             {
-                OndataArrival(this, new DeviceRecordEventArgs(m_Doc.Device, oRecord));
+                OnDataArrival(this, new DeviceRecordEventArgs(m_Doc.Device, oRecord));
             }
         }
         /// <summary>

@@ -45,7 +45,7 @@ namespace garnoTra.BLL
         {
         }
 
-        protected override void TheadEntryInternal()
+        protected override void ThreadEntryInternal()
         {
             // Loops until ejected; a failed connect waits one second and retries.
             while (true)

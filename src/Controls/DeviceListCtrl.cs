@@ -46,9 +46,9 @@ namespace garnoTra.Controls
 		public void Remove(DeviceListItem oDli)
 		{
 			//进行卸载，这一项不再需要接收数据了
-			oDli.Device.OnDataArrival -= new DataArraival(Device_OnDataArrival);
+			oDli.Device.OnDataArrival -= new DataArrival(Device_OnDataArrival);
 			oDli.Device.onBatchProgress -= new EventHandler(Device_onBatchProgress);
-			oDli.Device.onTransModecChange -= new TransModeChange(Device_onTransModecChange);
+			oDli.Device.onTransModeChange -= new TransModeChange(Device_onTransModeChange);
 			oDli.Device.onConnectStatusChanged -= new ConnectStatusChanged(Device_onConnectStatusChanged);
 			oDli.Device.OnReadingData -= new ReadingData(Device_OnReadingData);
 			oDli.Device.onReadingComplete -= new ReadingComplete(Device_onReadingComplete);
@@ -204,9 +204,9 @@ namespace garnoTra.Controls
 				DeviceListItem dli = new DeviceListItem((DeviceListItemSetting)oset);
 
 				//记录进度指示
-				dli.Device.OnDataArrival += new DataArraival(Device_OnDataArrival);
+				dli.Device.OnDataArrival += new DataArrival(Device_OnDataArrival);
 				dli.Device.onBatchProgress += new EventHandler(Device_onBatchProgress);
-				dli.Device.onTransModecChange += new TransModeChange(Device_onTransModecChange);
+				dli.Device.onTransModeChange += new TransModeChange(Device_onTransModeChange);
 				dli.Device.onConnectStatusChanged += new ConnectStatusChanged(Device_onConnectStatusChanged);
 				dli.Device.OnReadingData += new ReadingData(Device_OnReadingData);
 				dli.Device.onReadingComplete +=new ReadingComplete(Device_onReadingComplete);
@@ -256,9 +256,9 @@ namespace garnoTra.Controls
 			DeviceListItem dli = new DeviceListItem(oSet);
 
 			//进行绑定
-			dli.Device.OnDataArrival += new DataArraival(Device_OnDataArrival);
+			dli.Device.OnDataArrival += new DataArrival(Device_OnDataArrival);
 			dli.Device.onBatchProgress += new EventHandler(Device_onBatchProgress);
-			dli.Device.onTransModecChange += new TransModeChange(Device_onTransModecChange);
+			dli.Device.onTransModeChange += new TransModeChange(Device_onTransModeChange);
 			dli.Device.onConnectStatusChanged += new ConnectStatusChanged(Device_onConnectStatusChanged);
 			dli.Device.OnReadingData += new ReadingData(Device_OnReadingData);
 			dli.Device.onReadingComplete +=new ReadingComplete(Device_onReadingComplete);
@@ -291,11 +291,11 @@ namespace garnoTra.Controls
 			Invalidate();
 		}
 
-		private void Device_onTransModecChange(object sender,DeviceModeEventArgs e)
+		private void Device_onTransModeChange(object sender,DeviceModeEventArgs e)
 		{
 			if(this.InvokeRequired)
 			{
-				TransModeChange MyCall = new TransModeChange(Device_onTransModecChange);
+				TransModeChange MyCall = new TransModeChange(Device_onTransModeChange);
 				this.BeginInvoke(MyCall,new Object[] {sender,e});
 				return;
 			}
@@ -324,7 +324,7 @@ namespace garnoTra.Controls
 			if(e.m_Device.Mode == DeviceModes.BatchBegin) return;
 			if(this.InvokeRequired)
 			{
-				DataArraival MyCall = new DataArraival(Device_OnDataArrival);
+				DataArrival MyCall = new DataArrival(Device_OnDataArrival);
 				// This handler uses Invoke, so the raising thread waits for the UI thread to run
 				// it.
 				this.Invoke(MyCall,new Object[] {sender,e});

@@ -111,7 +111,7 @@ namespace garnoTra.Controls
             {
                 // Removal works with a new delegate because delegates compare equal by target and
                 // method.
-                _Section.OndataArrival -= new DataArraival(m_Doc_OndataArrival);
+                _Section.OnDataArrival -= new DataArrival(m_Doc_OnDataArrival);
                 _Section.SelectedIndexChanged -=new EventHandler(oSection_SelectedIndexChanged);
             }
         }
@@ -143,13 +143,13 @@ namespace garnoTra.Controls
 
         private void BindSection(Section oSection)
         {
-            oSection.OndataArrival += new DataArraival(m_Doc_OndataArrival);
+            oSection.OnDataArrival += new DataArrival(m_Doc_OnDataArrival);
             oSection.SelectedIndexChanged += new EventHandler(oSection_SelectedIndexChanged);
         }
 
         private void oSection_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // Only file documents react to selection. Live data updates through OndataArrival.
+            // Only file documents react to selection. Live data updates through OnDataArrival.
             if (!Document.IsFromFile)
                 return;
 
@@ -182,14 +182,14 @@ namespace garnoTra.Controls
 
         #endregion
 
-        private void m_Doc_OndataArrival(object sender, DeviceRecordEventArgs e)
+        private void m_Doc_OnDataArrival(object sender, DeviceRecordEventArgs e)
         {
             // Records for BatchBegin are not shown.
             if (e.m_Device.Mode != DeviceModes.BatchBegin)
             {
                 if (this.InvokeRequired)
                 {
-                    DataArraival d = new DataArraival(m_Doc_OndataArrival);
+                    DataArrival d = new DataArrival(m_Doc_OnDataArrival);
                     this.Invoke(d, new object[] { sender, e });
                 }
                 else

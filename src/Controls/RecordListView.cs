@@ -93,15 +93,15 @@ namespace garnoTra.Controls
         {
             if (oSection == null)
                 return;
-            oSection.OndataArrival -= new DataArraival(oSection_OndataArrival);
+            oSection.OnDataArrival -= new DataArrival(oSection_OnDataArrival);
         }
 
-        private void oSection_OndataArrival(object sender, DeviceRecordEventArgs e)
+        private void oSection_OnDataArrival(object sender, DeviceRecordEventArgs e)
         {
             // Invoke runs this again on the UI thread and waits, then this call returns.
             if (this.InvokeRequired)
             {
-                DataArraival d = new DataArraival(oSection_OndataArrival);
+                DataArrival d = new DataArrival(oSection_OnDataArrival);
                 this.Invoke(d, new object[] { sender, e });
                 return;
             }
@@ -157,7 +157,7 @@ namespace garnoTra.Controls
             // during the reload.
             BindRecords();
             if (oSection != null)
-                oSection.OndataArrival += new DataArraival(oSection_OndataArrival);
+                oSection.OnDataArrival += new DataArrival(oSection_OnDataArrival);
         }
 
         private void BindColumns()

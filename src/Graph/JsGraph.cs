@@ -170,7 +170,7 @@ namespace garnoTra.Graph
                 // cleared graph.
                 if (oSection == null)
                     return;
-                oSection.OndataArrival += new DataArraival(oSection_OndataArrival);
+                oSection.OnDataArrival += new DataArrival(oSection_OnDataArrival);
                 oSection.SelectedIndexChanged += new EventHandler(Section_SelectedIndexChanged);
             }
         }
@@ -184,7 +184,7 @@ namespace garnoTra.Graph
            
             if (oSection == null)
                 return;
-            oSection.OndataArrival -= new DataArraival(oSection_OndataArrival);
+            oSection.OnDataArrival -= new DataArrival(oSection_OnDataArrival);
             oSection.SelectedIndexChanged -= new EventHandler(Section_SelectedIndexChanged);
             m_Section = null;
          
@@ -194,7 +194,7 @@ namespace garnoTra.Graph
         /// Records that arrive while a batch download is starting are skipped; that state draws the
         /// progress view instead of curves.
         /// </summary>
-        void oSection_OndataArrival(object sender, DeviceRecordEventArgs e)
+        void oSection_OnDataArrival(object sender, DeviceRecordEventArgs e)
         {
             if (e.m_Device.Mode == DeviceModes.BatchBegin)
                 return;
