@@ -332,9 +332,9 @@ namespace garnoTra.BLL
             FileStream oStream = new FileStream(sFileName, FileMode.Create, FileAccess.Write, FileShare.None);
             try
             {
-                BinaryWriter oWrier = new BinaryWriter(oStream);
-                this.Write(oWrier);
-                oWrier.Flush();
+                BinaryWriter oWriter = new BinaryWriter(oStream);
+                this.Write(oWriter);
+                oWriter.Flush();
             }
             finally
             {

@@ -7,7 +7,7 @@ namespace garnoTra.BLL
         public DocField()
         {
         }
-        public DocField(Field oFiled,FieldStyle oStyle):base(oFiled)
+        public DocField(Field oField,FieldStyle oStyle):base(oField)
         {
             m_Style=oStyle;
         }

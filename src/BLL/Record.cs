@@ -72,7 +72,7 @@ namespace garnoTra.BLL
             ChannelID = oPak.Channel;
             m_dt = DateTime.Now;
             Status = oPak.Status;
-            TimeStmp = oPak.TimeStemp;
+            TimeStmp = oPak.TimeStamp;
             TimeValue = oPak.TimeValue;
 
             for (int i = 0; i < oFieldConfig.m_Fileds.Count; i++)

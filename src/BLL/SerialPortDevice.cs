@@ -178,29 +178,29 @@ namespace garnoTra.BLL
                                 // A hung-up port reads nothing at once: the download ends here too.
                                 if (sData == string.Empty)
                                     break;
-                                JSHidRecvPack oReceviedPak = new JSHidRecvPack(sData.Split(';'), this.Config);
-                                if (oReceviedPak.PakType != JsHIDPackTypes.Order)
+                                JSHidRecvPack oReceivedPak = new JSHidRecvPack(sData.Split(';'), this.Config);
+                                if (oReceivedPak.PakType != JsHIDPackTypes.Order)
                                 {
-                                    oPakPool.Append(oReceviedPak);
+                                    oPakPool.Append(oReceivedPak);
                                     i++;
                                 }
                                 else
                                 {
-                                    if (oReceviedPak.Order == JsHIDOrders.ORDER_ENDBULK)
+                                    if (oReceivedPak.Order == JsHIDOrders.ORDER_ENDBULK)
                                     {
                                         break;
                                     }
-                                    else if (oReceviedPak.Order == JsHIDOrders.ORDER_NEWSECTION)
+                                    else if (oReceivedPak.Order == JsHIDOrders.ORDER_NEWSECTION)
                                     {
-                                        Interval = oReceviedPak.TimeValue;
+                                        Interval = oReceivedPak.TimeValue;
                                         IsNewSection = true;
                                         // Section markers also go into the pool so the worker
                                         // starts the new section at the same position.
-                                        oPakPool.Append(oReceviedPak);
+                                        oPakPool.Append(oReceivedPak);
                                     }
-                                    else if (oReceviedPak.Order == JsHIDOrders.ORDER_TIMEVALUE)
+                                    else if (oReceivedPak.Order == JsHIDOrders.ORDER_TIMEVALUE)
                                     {
-                                        Interval = oReceviedPak.TimeValue;
+                                        Interval = oReceivedPak.TimeValue;
                                     }
                                 }
                             }
@@ -281,23 +281,23 @@ namespace garnoTra.BLL
             // end of the pool, as when the end order came before all of them.
             while ((!oPakPool.EOF) || (nGot != oPakPool.TotalCount))
             {
-                JSHidRecvPack oRecvedPak = oPakPool[nPoint];
-                if (oRecvedPak != null)
+                JSHidRecvPack oReceivedPak = oPakPool[nPoint];
+                if (oReceivedPak != null)
                 {
-                    if (oRecvedPak.Order == JsHIDOrders.ORDER_NEWSECTION)
+                    if (oReceivedPak.Order == JsHIDOrders.ORDER_NEWSECTION)
                     {
-                        Interval = oRecvedPak.TimeValue;
+                        Interval = oReceivedPak.TimeValue;
                         IsNewSection = true;
                         nPoint++;
                     }
-                    else if (oRecvedPak.Order == JsHIDOrders.ORDER_TIMEVALUE)
+                    else if (oReceivedPak.Order == JsHIDOrders.ORDER_TIMEVALUE)
                     {
                         nPoint++;
-                        Interval = oRecvedPak.TimeValue;
+                        Interval = oReceivedPak.TimeValue;
                     }
                     else
                     {
-                        Record oRcd = new Record(oRecvedPak, Config.FieldConfiguration);
+                        Record oRcd = new Record(oReceivedPak, Config.FieldConfiguration);
                         AppendRecord(oRcd);
                         nPoint++;
                         nGot++;
@@ -422,8 +422,8 @@ namespace garnoTra.BLL
     /// </summary>
     public class MyPort : System.IO.Ports.SerialPort
     {
-        public MyPort(string portName, int BoundRate, System.IO.Ports.Parity parity, int DataBit, System.IO.Ports.StopBits stopBie)
-            : base(portName, BoundRate, parity, DataBit, stopBie)
+        public MyPort(string portName, int baudRate, System.IO.Ports.Parity parity, int DataBit, System.IO.Ports.StopBits stopBits)
+            : base(portName, baudRate, parity, DataBit, stopBits)
         {
         }
 

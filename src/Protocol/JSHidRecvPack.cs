@@ -18,7 +18,7 @@ namespace garnoTra.Protocol
         protected int[] _Data = null;
         protected int _Channel = 1;
         protected int _Status;
-        protected long _TimeStemp;
+        protected long _TimeStamp;
         protected int _BatType;
         protected int _CycleCount;
 
@@ -27,11 +27,11 @@ namespace garnoTra.Protocol
         public int[] Data { get { return _Data; } }
         public int Channel { get { return _Channel; } }
         public int Status { get { return _Status; } }
-        public long TimeStemp { get { return _TimeStemp; } }
+        public long TimeStamp { get { return _TimeStamp; } }
 
-        public JSHidRecvPack(byte[] bufer, DeviceConfig oCfg)
+        public JSHidRecvPack(byte[] buffer, DeviceConfig oCfg)
         {
-            FromBuffer(bufer, oCfg);
+            FromBuffer(buffer, oCfg);
         }
         public JSHidRecvPack(string[] sPak, DeviceConfig oCfg)
         {
@@ -74,7 +74,7 @@ namespace garnoTra.Protocol
                 // token in sequence.
                 if (oCfg.PortType == PortTypes.HID || oCfg.PortType== PortTypes.HID_BLE)
                 {
-                    int iNum2 = 0;
+                    int iToken = 0;
                     PakType = JsHIDPackTypes.Data_Offline;
                     Order = JsHIDOrders.ORDER_NONE;
                     // This strips a leading "$" so the first token parses as a number. A lone "$"
@@ -83,34 +83,34 @@ namespace garnoTra.Protocol
                         sPak[0] = sPak[0].Substring(1);
 
                     if (oCfg.ChannelPos != -1)
-                        _Channel = int.Parse(sPak[iNum2++]);
+                        _Channel = int.Parse(sPak[iToken++]);
                     else
                         _Channel = 1;
 
-                    _Status = int.Parse(sPak[iNum2++]);
+                    _Status = int.Parse(sPak[iToken++]);
 
                     // An enabled time stamp takes the next token in sequence even when it is blank,
                     // which leaves the time stamp at 0.
-                    if (oCfg.TimeStampPos != -1 && sPak[iNum2++] != string.Empty)
-                        _TimeStemp = long.Parse(sPak[iNum2 - 1]);
+                    if (oCfg.TimeStampPos != -1 && sPak[iToken++] != string.Empty)
+                        _TimeStamp = long.Parse(sPak[iToken - 1]);
 
                     if (oCfg.IntervalPos != -1)
-                        _TimeValue = int.Parse(sPak[iNum2++]);
+                        _TimeValue = int.Parse(sPak[iToken++]);
 
                     if (oCfg.BatTypePos != -1)
-                        _BatType = int.Parse(sPak[iNum2++]);
+                        _BatType = int.Parse(sPak[iToken++]);
 
                     if (oCfg.CycleCountPos != -1)
-                        _CycleCount = int.Parse(sPak[iNum2++]);
+                        _CycleCount = int.Parse(sPak[iToken++]);
 
 
                     _Data = new int[oCfg.Fields.Count];
                     // Fields that are not read from the device keep 0 and do not consume a token.
                     // This keeps _Data indexes matched to oCfg.Fields.
-                    for (int iNum = 0; iNum < _Data.Length; iNum++)
+                    for (int iField = 0; iField < _Data.Length; iField++)
                     {
-                        if (oCfg.Fields[iNum].FromDevice)
-                            _Data[iNum] = int.Parse(sPak[iNum2++]);
+                        if (oCfg.Fields[iField].FromDevice)
+                            _Data[iField] = int.Parse(sPak[iToken++]);
                     }
                 }
                 else
@@ -125,12 +125,12 @@ namespace garnoTra.Protocol
                         _Channel = int.Parse(sPak[oCfg.ChannelPos]);
                     _Status = int.Parse(sPak[oCfg.LogStatePos]);
                     if (oCfg.TimeStampPos != -1 && sPak[oCfg.TimeStampPos] != string.Empty)
-                        _TimeStemp = long.Parse(sPak[oCfg.TimeStampPos]);
+                        _TimeStamp = long.Parse(sPak[oCfg.TimeStampPos]);
                     _Data = new int[oCfg.Fields.Count];
-                    for (int iNum = 0; iNum < _Data.Length; iNum++)
+                    for (int iField = 0; iField < _Data.Length; iField++)
                     {
-                        if (oCfg.Fields[iNum].FromDevice)
-                            _Data[iNum] = int.Parse(sPak[oCfg.Fields[iNum].DataPos]);
+                        if (oCfg.Fields[iField].FromDevice)
+                            _Data[iField] = int.Parse(sPak[oCfg.Fields[iField].DataPos]);
                     }
                 }
             }
@@ -180,9 +180,9 @@ namespace garnoTra.Protocol
                 {
                     // Any length other than 4 is read as an 8-byte value.
                     if (oCfg.TimeStampLength == 4)
-                        _TimeStemp = BitConverter.ToInt32(buffer, oCfg.TimeStampPos);
+                        _TimeStamp = BitConverter.ToInt32(buffer, oCfg.TimeStampPos);
                     else
-                        _TimeStemp = BitConverter.ToInt64(buffer, oCfg.TimeStampPos);
+                        _TimeStamp = BitConverter.ToInt64(buffer, oCfg.TimeStampPos);
                 }    
                 
                 if (oCfg.ChannelPos != -1)
@@ -206,23 +206,23 @@ namespace garnoTra.Protocol
 
                 _Data = new int[oCfg.Fields.Count];
 
-                for (int iNum = 0; iNum < _Data.Length; iNum++)
+                for (int iField = 0; iField < _Data.Length; iField++)
                 {
-                    if (oCfg.Fields[iNum].FromDevice)
+                    if (oCfg.Fields[iField].FromDevice)
                     {
                         // Any length other than 1 or 2 is read as a signed 4-byte value. Single
                         // bytes are always treated as unsigned, 0..255.
-                        if (oCfg.Fields[iNum].DataLength == 1)
-                            _Data[iNum] = buffer[oCfg.Fields[iNum].DataPos];
-                        else if (oCfg.Fields[iNum].DataLength == 2)
+                        if (oCfg.Fields[iField].DataLength == 1)
+                            _Data[iField] = buffer[oCfg.Fields[iField].DataPos];
+                        else if (oCfg.Fields[iField].DataLength == 2)
                         {
-                            if (oCfg.Fields[iNum].UnSigned)
-                                _Data[iNum] = BitConverter.ToUInt16(buffer, oCfg.Fields[iNum].DataPos);
+                            if (oCfg.Fields[iField].UnSigned)
+                                _Data[iField] = BitConverter.ToUInt16(buffer, oCfg.Fields[iField].DataPos);
                             else
-                                _Data[iNum] = BitConverter.ToInt16(buffer, oCfg.Fields[iNum].DataPos);
+                                _Data[iField] = BitConverter.ToInt16(buffer, oCfg.Fields[iField].DataPos);
                         }
                         else
-                            _Data[iNum]=BitConverter.ToInt32(buffer, oCfg.Fields[iNum].DataPos);
+                            _Data[iField]=BitConverter.ToInt32(buffer, oCfg.Fields[iField].DataPos);
                     }
                 }
             }
