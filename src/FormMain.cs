@@ -408,7 +408,7 @@ namespace garnoTra
         /// A field shown or hidden, by its check box or its style dialog, shows or hides its curve
         /// and ruler.
         /// </summary>
-        private void FieldList_OnFieldStypeChanged(object sender, EventArgs e)
+        private void FieldList_OnFieldStyleChanged(object sender, EventArgs e)
         {
             m_Chart.ResetRulerVisible();
         }
@@ -448,7 +448,7 @@ namespace garnoTra
             m_DeviceList = new DeviceListCtrl();
             m_DeviceList.Dock = DockStyle.Fill;
             m_DeviceList.OnSelectionChanged += new DeviceChange(DeviceList_OnSelectionChanged);
-            m_DeviceList.onChanneldoublClick += new ChannelDoubleClick(ShowChannel);
+            m_DeviceList.onChannelDoubleClick += new ChannelDoubleClick(ShowChannel);
 
             m_cbSections = new ComboBox();
             m_cbSections.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -470,7 +470,7 @@ namespace garnoTra
             m_Chart.Visible = false;
             m_FieldList = new FieldListView();
             m_FieldList.Dock = DockStyle.Fill;
-            m_FieldList.OnFieldStypeChanged += new EventHandler(FieldList_OnFieldStypeChanged);
+            m_FieldList.OnFieldStyleChanged += new EventHandler(FieldList_OnFieldStyleChanged);
             m_FieldList.ItemChecked += new ItemCheckedEventHandler(FieldList_ItemChecked);
             m_RecordList = new RecordListView();
             m_RecordList.Dock = DockStyle.Fill;

@@ -14,11 +14,11 @@ namespace garnoTra.Controls
 		/// Items are kept in display order, and each item's Index must equal its position in
 		/// m_Items. Remove, Bind and AddDevice keep the two in step.
 		/// </summary>
-		public event ChannelDoubleClick onChanneldoublClick;
+		public event ChannelDoubleClick onChannelDoubleClick;
 		public event DeviceChange OnSelectionChanged;
 		/// <summary>
 		/// Header height is shared with DeviceListItem, which builds its header rectangle from it.
-		/// ItemRowHeight is the smallest height MesureItem allows for one channel row.
+		/// ItemRowHeight is the smallest height MeasureItem allows for one channel row.
 		/// </summary>
 		public const int ItemHeadHeight = 27;
 		public const int ItemRowHeight = 100;
@@ -363,8 +363,8 @@ namespace garnoTra.Controls
 
 				int nChannelCount = m_Items[i].Device.Channels.Count;
 				// Height = 27 + channels × row height. For example, 2 channels of 100 px give 227.
-				// MesureItem also stores the row height in the item for drawing and hit testing.
-				int nHeight = ItemHeadHeight + nChannelCount*m_Items[i].MesureItem(Handle,ClientRectangle.Width).Height;
+				// MeasureItem also stores the row height in the item for drawing and hit testing.
+				int nHeight = ItemHeadHeight + nChannelCount*m_Items[i].MeasureItem(Handle,ClientRectangle.Width).Height;
 
 				m_Items[i].Bounds = new Rectangle(nX,nY,width - Top*2,nHeight);
 				// The next item starts after an 8 px gap (margin 5 + 3).
@@ -381,7 +381,7 @@ namespace garnoTra.Controls
 			//再去验证设备的hittest
 			foreach(DeviceListItem dli in m_Items)
 			{
-				if(dli.PtOvetMe(pt))
+				if(dli.PtOverMe(pt))
 				{
 					return dli.HitTest(pt);
 				}
@@ -408,7 +408,7 @@ namespace garnoTra.Controls
 		{
 			foreach(DeviceListItem dli in m_Items)
 			{
-				if(dli.PtOvetMe(pt))
+				if(dli.PtOverMe(pt))
 				{
 					return dli;
 				}
@@ -481,9 +481,9 @@ namespace garnoTra.Controls
 
 			// A double-click acts only inside the selected item. The channel reported is its
 			// ChannelIndex, already set by the preceding mouse down.
-			if(SelectedItem.PtOvetMe(new Point(e.X,e.Y)) && onChanneldoublClick!= null)
+			if(SelectedItem.PtOverMe(new Point(e.X,e.Y)) && onChannelDoubleClick!= null)
 			{
-				onChanneldoublClick(SelectedChannel);
+				onChannelDoubleClick(SelectedChannel);
 			}
 		}
 

@@ -60,7 +60,7 @@ namespace garnoTra.Controls
 		private int m_ChannelIndex;
 		private int _Index;
 		/// <summary>
-		/// This starts at 100 and is replaced every time MesureItem runs. FixChannel and DrawHeader
+		/// This starts at 100 and is replaced every time MeasureItem runs. FixChannel and DrawHeader
 		/// both read it.
 		/// </summary>
 		private int ChannelHeight = 100;
@@ -110,7 +110,7 @@ namespace garnoTra.Controls
 		/// </summary>
 		/// <param name="pt"></param>
 		/// <returns></returns>
-		public bool PtOvetMe(Point pt)
+		public bool PtOverMe(Point pt)
 		{
 			return m_Rectangle.Contains(pt);
 		}
@@ -198,7 +198,7 @@ namespace garnoTra.Controls
 			// Row = (y − header bottom) / row height. For example, 150 px below the header with
 			// 100 px rows gives row 1. A point inside the header gives −1 to −27, which integer
 			// division truncates to 0.
-			if(false == PtOvetMe(pt))
+			if(false == PtOverMe(pt))
 			{
 				return -1;
 			}
@@ -295,7 +295,7 @@ namespace garnoTra.Controls
 			{	
 				Rectangle oRect = new Rectangle(Left,Top,rct.Width,RequiredChannelHeight);
 				// The channel number is drawn only for devices with more than one channel.
-				// MesureItem reserves its height under the same condition.
+				// MeasureItem reserves its height under the same condition.
 				DrawChannel(g,oRect,i,(Device.Channels.Count>1));//设计中应根据标志进行判断，如果在读取阶级，则不显示
 				Top+=oRect.Height;
 			}
@@ -317,13 +317,12 @@ namespace garnoTra.Controls
 			int nSize = 18;	//信号灯大小
 			int nPadding = 8;//两个信号灯的间距
 				
-			// Here x0 is the vertical position and y0 the horizontal one; the lights are centred
-			// vertically in the header.
-			int x0 = rctBorder.Top + rctBorder.Height/2 - nSize/2;
-			int y0 = rctBorder.Left;
+			// The lights are centred vertically in the header.
+			int y0 = rctBorder.Top + rctBorder.Height/2 - nSize/2;
+			int x0 = rctBorder.Left;
 		
 			Brush oBrushOrign = Brushes.LightGray;
-			rct = new Rectangle(y0,x0,nSize,nSize);
+			rct = new Rectangle(x0,y0,nSize,nSize);
 		
 			// Connection light: gray when offline, green when connected or recording is complete,
 			// red on error, a green triangle while recording. Any other status draws nothing.
@@ -350,8 +349,8 @@ namespace garnoTra.Controls
 				g.DrawLine(SystemPens.ButtonHighlight,points[1],points[2]);
 			}
 				
-			y0+=rct.Width + nPadding;
-			rct = new Rectangle(y0,x0,nSize,nSize);
+			x0+=rct.Width + nPadding;
+			rct = new Rectangle(x0,y0,nSize,nSize);
 
 			// Reading light: bright green while reading outside a batch, dark green otherwise,
 			// gray when offline.
@@ -549,7 +548,7 @@ namespace garnoTra.Controls
 		/// 计算一个标准的Item大小(高度和宽度 -flows) 重要！
 		/// </summary>
 		/// <returns></returns>
-		public Size MesureItem(IntPtr hWnd,int nWidth)
+		public Size MeasureItem(IntPtr hWnd,int nWidth)
 		{
 			// ColumnCount must be at least 1. Rows = ceiling(fields / columns), so 7 fields in 3
 			// columns give 3 rows. The row height is rows × (line height + 5) + the channel-number
@@ -565,20 +564,20 @@ namespace garnoTra.Controls
 
 			Graphics g = Graphics.FromHwnd(hWnd);
 			//计算出每列的单钱的高度
-			float minHeightle = g.MeasureString("Cell1\t123",FontFieldStyle).Height;
+			float minHeight = g.MeasureString("Cell1\t123",FontFieldStyle).Height;
 
 			//标题
-			int minHedaderHeightle = 0;//必有标题高度
+			int minHeaderHeight = 0;//必有标题高度
 			if(Device.Channels.Count>1)
 			{
 				//有通道编号的话，再加上编号的高度
-				minHedaderHeightle = (int)g.MeasureString("Channel",FontChannelNo).Height;
+				minHeaderHeight = (int)g.MeasureString("Channel",FontChannelNo).Height;
 			}
 			g.Dispose();
 
 
 			//计算出步LED值占用的高度：(n*(m+y))+(title)
-			ChannelHeight = row * ((int)minHeightle + nSpaceVertical) + minHedaderHeightle + 30;
+			ChannelHeight = row * ((int)minHeight + nSpaceVertical) + minHeaderHeight + 30;
 			if(ChannelHeight < DeviceListCtrl.ItemRowHeight) ChannelHeight = DeviceListCtrl.ItemRowHeight;
 			return new Size(nWidth,ChannelHeight);
 

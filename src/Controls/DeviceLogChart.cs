@@ -152,16 +152,16 @@ namespace garnoTra.Controls
             // The graph never gets an area smaller than its minimum size. For example, a 200x100
             // client with a 300x150 minimum gives bounds of 300x150 at the client origin, so part
             // of the drawing falls outside the control.
-            Size szMix = m_Graph.CalculateMinSize();
+            Size szMin = m_Graph.CalculateMinSize();
 
             Size szNew = new Size(this.ClientRectangle.Width, this.ClientRectangle.Height);
-            if (this.ClientRectangle.Width < szMix.Width)
+            if (this.ClientRectangle.Width < szMin.Width)
             {
-                szNew.Width = szMix.Width;
+                szNew.Width = szMin.Width;
             }
-            if (this.ClientRectangle.Height < szMix.Height)
+            if (this.ClientRectangle.Height < szMin.Height)
             {
-                szNew.Height = szMix.Height;
+                szNew.Height = szMin.Height;
             }
             m_Graph.Bounds = new Rectangle(this.ClientRectangle.Location, szNew);
 
@@ -389,12 +389,12 @@ namespace garnoTra.Controls
             // Orders the two corners and forces width and height to at least 1, so the rectangle
             // is never empty. For example, (10,20) and (4,20) give (4,20,6,1).
             int nWidth = Math.Abs(pt2.X - pt1.X);
-            int nHeigth = Math.Abs(pt2.Y - pt1.Y);
+            int nHeight = Math.Abs(pt2.Y - pt1.Y);
             if (nWidth == 0) nWidth = 1;
-            if (nHeigth == 0) nHeigth = 1;
+            if (nHeight == 0) nHeight = 1;
             int nX = pt2.X > pt1.X ? pt1.X : pt2.X;
             int nY = pt2.Y > pt1.Y ? pt1.Y : pt2.Y;
-            return new Rectangle(nX, nY, nWidth, nHeigth); 
+            return new Rectangle(nX, nY, nWidth, nHeight); 
         }
 
 

@@ -22,7 +22,7 @@ namespace garnoTra.Controls
 
         Section _Section;
         private bool m_IsBinding;
-        public event EventHandler OnFieldStypeChanged;
+        public event EventHandler OnFieldStyleChanged;
 
         private System.ComponentModel.IContainer components;
         private ColumnHeader columnHeader1;
@@ -94,9 +94,9 @@ namespace garnoTra.Controls
             if (m.Msg == 0x0203)
             {
                 long l = (long)m.LParam;
-                int xPos = (int)(l >> 16);
-                int yPos = (int)(l & 0xffff);
-                this.OnMouseDoubleClick(new MouseEventArgs(MouseButtons.Left, 2, (int)yPos, (int)xPos, 0));
+                int yPos = (int)(l >> 16);
+                int xPos = (int)(l & 0xffff);
+                this.OnMouseDoubleClick(new MouseEventArgs(MouseButtons.Left, 2, xPos, yPos, 0));
 
             }
             else
@@ -300,10 +300,10 @@ namespace garnoTra.Controls
                 m_IsBinding = false;
                 // Repaints the row so the new style line shows at once.
                 this.RedrawItems(hit.Item.Index, hit.Item.Index, true);
-                if (OnFieldStypeChanged != null)
+                if (OnFieldStyleChanged != null)
                 {
                     // The sender is the changed FieldStyle, not this list.
-                    OnFieldStypeChanged(oStyle, new EventArgs());
+                    OnFieldStyleChanged(oStyle, new EventArgs());
                 }
             }
             dlg.Dispose();

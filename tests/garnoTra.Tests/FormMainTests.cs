@@ -238,7 +238,7 @@ namespace garnoTra.Tests
 
             FieldStyle oStyle = oChannel.Document.Fields[1].Style;
             int nChanged = 0;
-            oFields.OnFieldStypeChanged += (sender, e) => nChanged++;
+            oFields.OnFieldStyleChanged += (sender, e) => nChanged++;
             foreach (DialogResult eResult in new[] { DialogResult.OK, DialogResult.Cancel })
             {
                 System.Windows.Forms.Timer oTimer = new System.Windows.Forms.Timer { Interval = 50 };
