@@ -19,9 +19,9 @@ namespace garnoTra.BLL
 		/// Callers pass a running vertical offset in page units; each block adds the height it used
 		/// so the next block starts below it.
 		/// </summary>
-		public virtual void Print(Graphics g, RectangleF pageBounds, ref float m_OffsetY, out bool hasMorpage)
+		public virtual void Print(Graphics g, RectangleF pageBounds, ref float fOffsetY, out bool hasMorePages)
 		{
-			hasMorpage = false;
+			hasMorePages = false;
 		}
 
         public virtual float CalTotalHeight(Graphics g, RectangleF pageBounds)

@@ -34,11 +34,11 @@ namespace garnoTra.BLL
         #endregion
 
         #region Public Member
-        public override void Print(Graphics g, RectangleF pageBounds, ref float m_OffsetY, out bool hasMorpage)
+        public override void Print(Graphics g, RectangleF pageBounds, ref float fOffsetY, out bool hasMorePages)
         {
-            hasMorpage = false;
-            DrawTitle(g, pageBounds, ref m_OffsetY);
-            DrawFields(g, pageBounds, ref m_OffsetY);
+            hasMorePages = false;
+            DrawTitle(g, pageBounds, ref fOffsetY);
+            DrawFields(g, pageBounds, ref fOffsetY);
         }
 
         public PrintFieldCollection Fields
@@ -54,9 +54,9 @@ namespace garnoTra.BLL
         }
         #endregion
         #region Private Member
-        void DrawTitle(Graphics g, RectangleF pageBounds, ref float m_OffsetY)
+        void DrawTitle(Graphics g, RectangleF pageBounds, ref float fOffsetY)
         {
-            RectangleF rect = new RectangleF(pageBounds.X, pageBounds.Y + m_OffsetY + 5,
+            RectangleF rect = new RectangleF(pageBounds.X, pageBounds.Y + fOffsetY + 5,
                                                          pageBounds.Width,
                                                          m_fntTitle.GetHeight(g) + 20);
 
@@ -66,8 +66,8 @@ namespace garnoTra.BLL
 
             // Draw split line
             g.DrawLine(m_penWide, pageBounds.X, rect.Bottom, rect.Right, rect.Bottom);
-            m_OffsetY += rect.Height;
-            m_OffsetY += 10;
+            fOffsetY += rect.Height;
+            fOffsetY += 10;
             // Even indexes go in the left half and odd indexes in the right half; the offset grows
             // only after a right-hand field, so each pair shares one row.
             for (int i = 0; i < Fields.Count; i++)
@@ -77,32 +77,32 @@ namespace garnoTra.BLL
                 {
                     dbl = rect.X + rect.Width / 2;
                 }
-                RectangleF rectItem = new RectangleF(dbl, pageBounds.Y + m_OffsetY,
+                RectangleF rectItem = new RectangleF(dbl, pageBounds.Y + fOffsetY,
                                                            rect.Width / 2, GetItemHeight(g));
                 // Draw rect
                 DrawItem(Fields[i], g, rectItem);
-                // Update m_nOffsetY
+                // Update fOffsetY
                 if (i % 2 != 0)
                 {
-                    m_OffsetY += rectItem.Height;
+                    fOffsetY += rectItem.Height;
                 }
                 // if Fileds.Count is 7 last Item is not Draw
                 if (i == Fields.Count - 1 && i % 2 == 0)
                 {
-                    m_OffsetY += rectItem.Height;
+                    fOffsetY += rectItem.Height;
                 }
                 m_nCurItem++;
             }
-            // update m_OffsetY
+            // update fOffsetY
             if (Fields.Count > 0)
             {
-                m_OffsetY += 5;
-                g.DrawLine(m_penNarrow, pageBounds.X, pageBounds.Y + m_OffsetY,
-                                           pageBounds.Right, pageBounds.Y + m_OffsetY);
+                fOffsetY += 5;
+                g.DrawLine(m_penNarrow, pageBounds.X, pageBounds.Y + fOffsetY,
+                                           pageBounds.Right, pageBounds.Y + fOffsetY);
             }
         }
 
-        void DrawFields(Graphics g, RectangleF pageBounds, ref float m_OffsetY)
+        void DrawFields(Graphics g, RectangleF pageBounds, ref float fOffsetY)
         {
         }
         public void DrawItem(PrintField oField, Graphics g, RectangleF oItemRect)

@@ -67,34 +67,34 @@ namespace garnoTra.BLL
 			// at once.
 			return m_nCurRow == m_View.Items.Count;
 		}
-		public override void Print(Graphics g, RectangleF pageBounds, ref float m_OffsetY, out bool hasMorpage)
+		public override void Print(Graphics g, RectangleF pageBounds, ref float fOffsetY, out bool hasMorePages)
 		{
-			hasMorpage = false;
+			hasMorePages = false;
             // Only page one is drawn; the page counter is never advanced here, so a table that
             // runs onto a second page stops after the first.
             if (m_nCurPage == 1)
             {
-                RectangleF rect = new RectangleF(pageBounds.X, pageBounds.Y + m_OffsetY,
+                RectangleF rect = new RectangleF(pageBounds.X, pageBounds.Y + fOffsetY,
                                          pageBounds.Width, GetHeadHeight(g));
 
                 // draw header
                 DrawColumnHeader(g, m_fntHeader, m_brushHeader, rect);
-                m_OffsetY += GetHeadHeight(g);
+                fOffsetY += GetHeadHeight(g);
                 for (int i = m_nCurRow; i < m_View.Items.Count; i++)
                 {
                     // draw
-                    rect = new RectangleF(pageBounds.X, pageBounds.Y + m_OffsetY,
+                    rect = new RectangleF(pageBounds.X, pageBounds.Y + fOffsetY,
                                           pageBounds.Width, GetItemHeight(g));
                     // A row that would cross the bottom margin is left for the next page and
-                    // hasMorpage is set; m_nCurRow keeps pointing at it.
+                    // hasMorePages is set; m_nCurRow keeps pointing at it.
                     if (rect.Bottom > pageBounds.Bottom)
                     {
-                        hasMorpage = true;
+                        hasMorePages = true;
                         break;
                     }
                     else
                     {
-                        m_OffsetY += GetItemHeight(g);
+                        fOffsetY += GetItemHeight(g);
                         DrawItem(g, m_fntDefault, m_brushDefault, rect, i);
                         // Records the next undrawn row so a later call resumes from there.
                         m_nCurRow = i + 1;

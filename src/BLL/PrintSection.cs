@@ -70,14 +70,14 @@ namespace garnoTra.BLL
 			m_fntHeader = new Font("Arial" , 12, FontStyle.Bold, GraphicsUnit.Point);
 		}
 
-		public void Print(Graphics g, RectangleF pageBounds, bool bPrintGraph, bool bPrintGrid, ref float m_OffsetY, out bool hasMorpage)
+		public void Print(Graphics g, RectangleF pageBounds, bool bPrintGraph, bool bPrintGrid, ref float fOffsetY, out bool hasMorePages)
 		{
 			string sSection = string.Format(garnoTra.Properties.Resources.PrintFieldSection, m_Section.Name, m_Section.Records.Count);
 			if(m_Section.Channel.Document.Channels.Count > 1)
 			{
 				sSection = string.Format(garnoTra.Properties.Resources.PrintFieldChannel, m_Section.ChannelNo) + sSection;
 			}
-			RectangleF itemRect = new RectangleF(pageBounds.X, pageBounds.Y + m_OffsetY,
+			RectangleF itemRect = new RectangleF(pageBounds.X, pageBounds.Y + fOffsetY,
 				pageBounds.Width,
 				m_printListView.GetHeadHeight(g));
             if (m_nCurPage == 1)
@@ -93,20 +93,20 @@ namespace garnoTra.BLL
                 // If the heading and graph do not fit, the section moves to the next page, except
                 // on an empty page where it would never fit, so a notice is drawn and printing
                 // stops.
-                if ((pageBounds.Top + m_OffsetY) + height > pageBounds.Bottom)
+                if ((pageBounds.Top + fOffsetY) + height > pageBounds.Bottom)
                 {
-                    if (m_OffsetY == 0)
+                    if (fOffsetY == 0)
                     {
                         g.DrawString("Page is too small", m_fntHeader, Brushes.Black, pageBounds.X, pageBounds.Y);
-                        hasMorpage = false;
+                        hasMorePages = false;
                         return;
                     }
-                    hasMorpage = true;
+                    hasMorePages = true;
                     return;
                 }
-                g.DrawString(sSection, m_fntHeader, Brushes.Black, pageBounds.X, pageBounds.Top + m_OffsetY);
+                g.DrawString(sSection, m_fntHeader, Brushes.Black, pageBounds.X, pageBounds.Top + fOffsetY);
 
-                m_OffsetY += sz.Height;
+                fOffsetY += sz.Height;
                 if (bPrintGraph)
                 {
                     m_Graph.Move(0, 0, (int)pageBounds.Width, (int)(60000 / dpiY));
@@ -116,19 +116,19 @@ namespace garnoTra.BLL
                     Graphics oGraph = Graphics.FromImage(bmp);
                     oGraph.ScaleTransform(dpiX / 100, dpiY / 100);
                     m_Graph.Draw(oGraph);
-                    g.DrawImage(bmp, pageBounds.X, pageBounds.Y + m_OffsetY);
+                    g.DrawImage(bmp, pageBounds.X, pageBounds.Y + fOffsetY);
                     oGraph.Dispose();
                     bmp.Dispose();
-                    m_OffsetY += m_Graph.Height;
+                    fOffsetY += m_Graph.Height;
                 }
             }
 			if(!bPrintGrid)
 			{	
-				hasMorpage = false;
+				hasMorePages = false;
 			}
 			else
 			{
-				m_printListView.Print(g, pageBounds, ref m_OffsetY, out hasMorpage);
+				m_printListView.Print(g, pageBounds, ref fOffsetY, out hasMorePages);
 			}
 			
 			// After the first call the heading and graph are skipped and only the remaining table

@@ -66,20 +66,20 @@ namespace garnoTra.Dialogs {
         private void printDocument1_PrintPage(object sender, PrintPageEventArgs e) {
             // A printer page is drawn in hundredths of an inch (its Display unit), the units of
             // MarginBounds, so rectangles and offsets need no conversion.
-            bool isEndOfSection;
+            bool hasMorePages;
 
             // 打印第1页需要加上抬头
             if (m_CurPage == 1) {
                 // The header is drawn only on page 1. The extra 10 leaves a 0.1 inch gap before
                 // the first section.
-                m_printHeader.Print(e.Graphics, e.MarginBounds, ref m_nOffsetY, out isEndOfSection);
+                m_printHeader.Print(e.Graphics, e.MarginBounds, ref m_nOffsetY, out hasMorePages);
                 m_nOffsetY += 10;
             }
             while (true) {
                 // m_nOffsetY carries the vertical position between sections and pages, so a
                 // section continues where the previous one stopped.
-                m_lstPrintSections[m_curSection].Print(e.Graphics, e.MarginBounds, chkPrintGraph.Checked, chkPrintGrid.Checked, ref m_nOffsetY, out isEndOfSection);
-                if (isEndOfSection) break;
+                m_lstPrintSections[m_curSection].Print(e.Graphics, e.MarginBounds, chkPrintGraph.Checked, chkPrintGrid.Checked, ref m_nOffsetY, out hasMorePages);
+                if (hasMorePages) break;
                 // Index 1 is the all-sections mode: when a section finishes with room left, the
                 // next one follows on the same page. Index 0 prints only the selected section.
                 if (ddlSectionRange.SelectedIndex != 1 || m_curSection >= m_lstPrintSections.Count - 1) break;
@@ -89,9 +89,9 @@ namespace garnoTra.Dialogs {
 
             // A set flag means this page is used up: the next page starts at the top margin, and
             // HasMorePages is requested. Otherwise HasMorePages stays false and the document ends.
-            if (isEndOfSection) {
+            if (hasMorePages) {
                 m_nOffsetY = 0;
-                e.HasMorePages = isEndOfSection;
+                e.HasMorePages = hasMorePages;
             } 
             // m_CurPage is bumped only after the footer, so the footer shows this page's own
             // number.
