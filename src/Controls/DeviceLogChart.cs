@@ -334,7 +334,7 @@ namespace garnoTra.Controls
             {
                 // A drag can start only from the graph's client area, but the graph still receives
                 // every left press.
-                if (m_Graph.HitTest(e.Location)== Graph.JsGraph.HiTestCode.Client)
+                if (m_Graph.HitTest(e.Location)== Graph.JsGraph.HitTestCode.Client)
                 {
                     m_bLbuttonDown = true;
                     m_ptDown = e.Location;

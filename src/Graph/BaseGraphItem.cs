@@ -25,7 +25,7 @@ namespace garnoTra.Graph
             get { return m_Rect; }
             set
             {
-                OnBeroreBoundsChange();
+                OnBeforeBoundsChange();
                 m_Rect = value;
                 OnBoundsChanged();
             }
@@ -56,7 +56,7 @@ namespace garnoTra.Graph
             return m_Rect.Contains(oPt);
         }
 
-        protected virtual void OnBeroreBoundsChange()
+        protected virtual void OnBeforeBoundsChange()
         {
         }
 

@@ -12,7 +12,7 @@ namespace garnoTra.Graph
 {
     internal class JsGraph : BaseGraphItem
     {
-        public enum HiTestCode { Client, Ruler, TimeLine, Other }
+        public enum HitTestCode { Client, Ruler, TimeLine, Other }
 
         public const int TopMargin = 5;
         public const int LeftMargin = 5;
@@ -140,7 +140,7 @@ namespace garnoTra.Graph
 
                 for (int i = 0; i < Channel.Document.Fields.Count; i++)
                 {
-                    Ruler m_Ruler = m_HashRulers[Channel.Document.Fields[i].RulerName] as Ruler;
+                    Ruler oRuler = m_HashRulers[Channel.Document.Fields[i].RulerName] as Ruler;
                     if (m_IsAllSections)
                     {
                         for (int iSec = 0; iSec < Channel.Sections.Count; iSec++)
@@ -149,7 +149,7 @@ namespace garnoTra.Graph
                             {
                                 // In all-sections mode every section's records go into one line,
                                 // ordered by each record's AbstractTime.
-                                m_Ruler.AppendValue(Channel.Sections[iSec].Records[iRecord].m_values[i]);
+                                oRuler.AppendValue(Channel.Sections[iSec].Records[iRecord].m_values[i]);
                                 m_TimeLine.AppendValue(Channel.Sections[iSec].Records[iRecord]);
                                 Lines[i].Append(Channel.Sections[iSec].Records[iRecord].m_values[i], Channel.Sections[iSec].Records[iRecord].AbstractTime);
                             }
@@ -159,7 +159,7 @@ namespace garnoTra.Graph
                     {
                         for (int iRecord = 0; iRecord < oSection.Records.Count; iRecord++)
                         {
-                            m_Ruler.AppendValue(oSection.Records[iRecord].m_values[i]);
+                            oRuler.AppendValue(oSection.Records[iRecord].m_values[i]);
                             m_TimeLine.AppendValue(oSection.Records[iRecord]);
                             Lines[i].Append(oSection.Records[iRecord].m_values[i], oSection.Records[iRecord].AbstractTime);
                         }
@@ -220,7 +220,7 @@ namespace garnoTra.Graph
 
         #region  MEMBER VIEWER
         private Rectangle m_BoundsOld;
-        protected override void OnBeroreBoundsChange()
+        protected override void OnBeforeBoundsChange()
         {
             m_BoundsOld = m_Rect;
         }
@@ -229,8 +229,8 @@ namespace garnoTra.Graph
         #region EVENTS
         public override bool OnMouseDown(MouseEventArgs e)
         {
-            HiTestCode eHit = HitTest(e.Location);
-            if (eHit == HiTestCode.Ruler)
+            HitTestCode eHit = HitTest(e.Location);
+            if (eHit == HitTestCode.Ruler)
             {
                 for (int i = 0; i < m_Rulers.Count; i++)
                 {
@@ -241,7 +241,7 @@ namespace garnoTra.Graph
                     }
                 }
             }
-            else if (eHit == HiTestCode.TimeLine)
+            else if (eHit == HitTestCode.TimeLine)
             {
                 m_TimeLine.OnMouseDown(e);
             }
@@ -432,7 +432,7 @@ namespace garnoTra.Graph
 
         public override bool OnMouseDoubleClick(MouseEventArgs e)
         {
-            if (e.Button == MouseButtons.Left && HitTest(e.Location) == HiTestCode.Client)
+            if (e.Button == MouseButtons.Left && HitTest(e.Location) == HitTestCode.Client)
             {
                 float fValue = m_TimeLine.GetValueByPos(e.X);
                 // In all-sections mode the click can first switch sections; the lookup below then
@@ -458,18 +458,18 @@ namespace garnoTra.Graph
         }
         #endregion
 
-        public HiTestCode HitTest(Point oPt)
+        public HitTestCode HitTest(Point oPt)
         {
             if (m_WorkArea.Contains(oPt))
-                return HiTestCode.Client;
+                return HitTestCode.Client;
             foreach (Ruler oRuler in m_Rulers)
             {
                 if (oRuler.Visible && oRuler.PtOverMe(oPt))
-                    return HiTestCode.Ruler;
+                    return HitTestCode.Ruler;
             }
             if (m_TimeLine.PtOverMe(oPt))
-                return HiTestCode.TimeLine;
-            return HiTestCode.Other;
+                return HitTestCode.TimeLine;
+            return HitTestCode.Other;
         }
 
         #region BOUNDS
@@ -596,11 +596,11 @@ namespace garnoTra.Graph
                     StringFormat oSf = new StringFormat();
                     oSf.Alignment = StringAlignment.Center;
                     oSf.LineAlignment = StringAlignment.Center;
-                    Brush oBushG = new SolidBrush(Color.FromArgb(200, Color.YellowGreen));
+                    Brush oBrushG = new SolidBrush(Color.FromArgb(200, Color.YellowGreen));
                     g.DrawRectangle(Pens.Black, rcP);
                     // Percent is taken as 0 to 100; with 50 on a 300 wide bar, 150 pixels are
                     // filled.
-                    g.FillRectangle(oBushG, new Rectangle(rcP.Left, rcP.Top, rcP.Width * Channel.Document.Percent / 100, rcP.Height));
+                    g.FillRectangle(oBrushG, new Rectangle(rcP.Left, rcP.Top, rcP.Width * Channel.Document.Percent / 100, rcP.Height));
                     g.DrawString(String.Format("{0}%", Channel.Document.Percent), SystemFonts.MessageBoxFont, Brushes.Black, rcP, oSf);
                     // The status text goes in a band of the same height just above the progress
                     // bar.
@@ -609,7 +609,7 @@ namespace garnoTra.Graph
                     g.DrawString((Channel.Device.BatchStatus == BatchStatusEnum.Cacheging) ? Resources.TxtReceiving : Resources.TxtProcessing, SystemFonts.MessageBoxFont, Brushes.Black, rcP, oSf);
 
                     
-                    oBushG.Dispose();
+                    oBrushG.Dispose();
                     oSf.Dispose();
                 }
                 else
