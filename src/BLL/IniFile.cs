@@ -53,7 +53,7 @@ namespace garnoTra.BLL
         public string ReadString(string sSection, string sKey)
         {
             StringBuilder temp = new StringBuilder(100);
-            int i = GetPrivateProfileString(sSection, sKey, "", temp,
+            GetPrivateProfileString(sSection, sKey, "", temp,
                 100, inipath);
             return temp.ToString();
         }

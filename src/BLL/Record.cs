@@ -78,7 +78,7 @@ namespace garnoTra.BLL
             for (int i = 0; i < oFieldConfig.m_Fileds.Count; i++)
             {
                 if (oFieldConfig.m_Fileds[i].FromDevice)
-                    m_values[i] = (float)(oPak.Data[i] * oFieldConfig.m_Fileds[i].Factor);
+                    m_values[i] = oPak.Data[i] * oFieldConfig.m_Fileds[i].Factor;
             }
 
             // caculate derived data

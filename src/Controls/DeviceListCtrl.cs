@@ -301,8 +301,6 @@ namespace garnoTra.Controls
 			}
 			//完成进度条填充
 			Invalidate();
-
-			DeviceModes oMode =  e.Mode;
 		}
 
 		private void Device_onBatchProgress(object sender, EventArgs e)

@@ -311,7 +311,6 @@ namespace garnoTra.Controls
 		{
 			Rectangle rct;
 			Brush oBrushOn = Brushes.GreenYellow;
-			Brush oBrushOff = Brushes.Gray;
 			Brush oBrushError = Brushes.Red;
 			//画CFG状态			
 			int nSize = 18;	//信号灯大小
@@ -321,7 +320,6 @@ namespace garnoTra.Controls
 			int y0 = rctBorder.Top + rctBorder.Height/2 - nSize/2;
 			int x0 = rctBorder.Left;
 		
-			Brush oBrushOrign = Brushes.LightGray;
 			rct = new Rectangle(x0,y0,nSize,nSize);
 		
 			// Connection light: gray when offline, green when connected or recording is complete,
@@ -539,7 +537,7 @@ namespace garnoTra.Controls
 				g.DrawString(string.Format("{0}%",Device.Percent),SystemFonts.MessageBoxFont,Brushes.Black,rctBatch,fm);
 				rctBatch.Offset(0,-rctBatch.Height);
 				g.DrawString(Device.BatchStatus == 0?Resources.TxtReceiving:Resources.TxtProcessing,SystemFonts.MessageBoxFont,Brushes.Black,rctBatch,fm);
-				brushWidth.Dispose();;
+				brushWidth.Dispose();
 				fm.Dispose();
 			}
 		}

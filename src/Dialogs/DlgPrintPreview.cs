@@ -150,7 +150,7 @@ namespace garnoTra.Dialogs {
             
             ToolStripMenuItem item = sender as ToolStripMenuItem;
             item.Checked = true;
-            printPreviewControl1.Zoom = (double)float.Parse(item.Tag.ToString(), System.Globalization.CultureInfo.InvariantCulture);
+            printPreviewControl1.Zoom = float.Parse(item.Tag.ToString(), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private void mruZoomAuto_Click(object sender, EventArgs e) {
@@ -224,7 +224,7 @@ namespace garnoTra.Dialogs {
         private float CmToInch(decimal cm)
         {
             // Result is in hundredths of an inch: 2.5 cm gives 98.425, rounded to 98.4.
-            return (float)(float)Math.Round(cm * 100 / 2.54m, 1);
+            return (float)Math.Round(cm * 100 / 2.54m, 1);
         }
 
         private void DlgPrintPreview_Load(object sender, EventArgs e)
@@ -288,7 +288,7 @@ namespace garnoTra.Dialogs {
 
         private void OnLast()
         {
-            printPreviewControl1.StartPage = printPreviewControl1.StartPage = m_PageCount - 1;
+            printPreviewControl1.StartPage = m_PageCount - 1;
         }
 
         private void RefreshPagerButtons()

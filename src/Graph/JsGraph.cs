@@ -202,16 +202,15 @@ namespace garnoTra.Graph
                 return;
             // Runs on whatever thread raises the event, so the appends are done under the same
             // lock that Draw takes.
-            int nNowCount = m_Section.Records.Count;
             lock (this)
             {
                 for (int i = 0; i < Channel.Document.Fields.Count; i++)
                 {
-                    (m_HashRulers[Channel.Document.Fields[i].RulerName] as Ruler).AppendValue((float)(e.m_Record.m_values[i]));
+                    (m_HashRulers[Channel.Document.Fields[i].RulerName] as Ruler).AppendValue(e.m_Record.m_values[i]);
                     // Runs once per field, so the time line receives the same record Fields.Count
                     // times.
                     m_TimeLine.AppendValue(e.m_Record);
-                    Lines[i].Append((float)(e.m_Record.m_values[i]), e.m_Record.AbstractTime);
+                    Lines[i].Append(e.m_Record.m_values[i], e.m_Record.AbstractTime);
                 }
             }
             Invalidate();
@@ -491,7 +490,6 @@ namespace garnoTra.Graph
 
         private void Recalculate()
         {
-            int iVisible = 0;
             int iLeftCount = 0;
             int iRightCount = 0;
 
@@ -510,11 +508,9 @@ namespace garnoTra.Graph
                         m_Rulers[i].Align = RulerAlign.Right;
                         iRightCount++;
                     }
-                    iVisible++;
                 }
             }
 
-            int iWidth = this.Bounds.Width;
             // Each visible ruler takes a 55 pixel column; even-indexed rulers stack on the left
             // and odd ones on the right. Example: 2 left and 1 right on a 600 wide bounds gives a
             // work area from x 110 to 545.
@@ -708,7 +704,7 @@ namespace garnoTra.Graph
                         else
                             strXTime = String.Format("{0}", oSp.Seconds);
 
-                        if ((int)(oSp.Milliseconds) > 0)
+                        if (oSp.Milliseconds > 0)
                         {
                             // Keeps only the fractional part, so ".5" is appended rather than
                             // "0.5".
@@ -727,12 +723,10 @@ namespace garnoTra.Graph
                         }
                         oBiaoZhu.Dispose();
 
-                        SolidBrush oBrush = new SolidBrush(Color.FromArgb(128, Color.LightGray));
                         Pen p = new Pen(Color.Blue, 0.5f);
                         p.DashStyle = DashStyle.Dot;
                         g.DrawLine(p, x, m_WorkArea.Top, x, m_WorkArea.Bottom);
                         p.Dispose();
-                        oBrush.Dispose();
 
                         m_TimeLine.DrawCursor(g, (int)x);
                     }

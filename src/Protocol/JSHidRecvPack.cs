@@ -139,14 +139,12 @@ namespace garnoTra.Protocol
         {
             // Byte 0 is skipped and byte 1 selects the packet type. An unknown value is still cast
             // to the enum, and neither branch below handles it, so the defaults stay.
-            int iType = buffer[1];
-            PakType = (JsHIDPackTypes)iType;
+            PakType = (JsHIDPackTypes)buffer[1];
 
             if (PakType == JsHIDPackTypes.Order)
             {
                 {
-                    int iOrder = buffer[2];
-                    Order = (JsHIDOrders)iOrder;
+                    Order = (JsHIDOrders)buffer[2];
                     if (Order == JsHIDOrders.ORDER_STARTBULK)
                     {
                         // Multi-byte values use BitConverter and so follow the machine's byte
