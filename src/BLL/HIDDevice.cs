@@ -133,7 +133,7 @@ namespace garnoTra.BLL
                         byte[] bytRecv = new byte[Config.HIDPakSize];
                         Buffer.BlockCopy(bytRead, 1, bytRecv, 0, Config.HIDPakSize);
                         //0x10,0x20, 0x11, 这三个用来判断设备活动状态的标志
-                        if (bytRecv[1] == 0x20 || bytRecv[1] == 0x11 || bytRecv[1] == 0x10)
+                        if (bytRecv[1] == (byte)JsHIDPackTypes.Order || bytRecv[1] == (byte)JsHIDPackTypes.Data_Offline || bytRecv[1] == (byte)JsHIDPackTypes.Data_Online)
                         {
                             JSHidRecvPack oRecv = new JSHidRecvPack(bytRecv, Config);
 

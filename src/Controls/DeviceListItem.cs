@@ -60,10 +60,10 @@ namespace garnoTra.Controls
 		private int m_ChannelIndex;
 		private int _Index;
 		/// <summary>
-		/// This starts at 100 and is replaced every time MeasureItem runs. FixChannel and DrawHeader
-		/// both read it.
+		/// This starts at ItemRowHeight and is replaced every time MeasureItem runs. FixChannel and
+		/// DrawHeader both read it.
 		/// </summary>
-		private int ChannelHeight = 100;
+		private int ChannelHeight = DeviceListCtrl.ItemRowHeight;
 		Font FontFieldStyle;
 
 		public Device Device;
@@ -536,7 +536,7 @@ namespace garnoTra.Controls
 				g.FillRectangle(brushWidth,new Rectangle(rctBatch.Left,rctBatch.Top,rctBatch.Width*Device.Percent/100,rctBatch.Height));
 				g.DrawString(string.Format("{0}%",Device.Percent),SystemFonts.MessageBoxFont,Brushes.Black,rctBatch,fm);
 				rctBatch.Offset(0,-rctBatch.Height);
-				g.DrawString(Device.BatchStatus == 0?Resources.TxtReceiving:Resources.TxtProcessing,SystemFonts.MessageBoxFont,Brushes.Black,rctBatch,fm);
+				g.DrawString(Device.BatchStatus == BatchStatusEnum.Cacheging?Resources.TxtReceiving:Resources.TxtProcessing,SystemFonts.MessageBoxFont,Brushes.Black,rctBatch,fm);
 				brushWidth.Dispose();
 				fm.Dispose();
 			}

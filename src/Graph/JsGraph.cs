@@ -521,15 +521,15 @@ namespace garnoTra.Graph
             int iPos_Right = this.Bounds.Right - iRightCount * 55 ;
 
             // Leaves 10 pixels of bottom margin plus the 15 pixel time axis.
-            int iHeight = this.Bounds.Height - 10-15;
+            int iHeight = this.Bounds.Height - BottomMargin-15;
 
             // Read before the work area is rebuilt: if the view was not zoomed or panned it tracks
             // the new work area, otherwise the zoomed rectangle is kept.
             bool NeedReset = m_VirtualRect.Equals(m_WorkArea);
             m_WorkArea.X = iLeft;
             m_WorkArea.Width = iRight - iLeft;
-            m_WorkArea.Y = 5;
-            m_WorkArea.Height = iHeight - 5;  
+            m_WorkArea.Y = TopMargin;
+            m_WorkArea.Height = iHeight - TopMargin;  
             if (m_dScalX == 1)
             {
                 if (m_VirtualRect.IsEmpty)
@@ -559,7 +559,7 @@ namespace garnoTra.Graph
      
             // The time axis follows the virtual rectangle, so zoom and pan shift it together with
             // the curves.
-            m_TimeLine.Move(m_VirtualRect.Left, this.Bounds.Bottom - 10 - 15, m_VirtualRect.Width, 15);
+            m_TimeLine.Move(m_VirtualRect.Left, this.Bounds.Bottom - BottomMargin - 15, m_VirtualRect.Width, 15);
         }
         #endregion
 
