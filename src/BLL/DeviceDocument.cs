@@ -22,7 +22,7 @@ namespace garnoTra.BLL
 
         }
 
-        public DeviceDocument.JsFileOpenEnum FileStatus
+        public JsFileOpenEnum FileStatus
         {
             get
             {

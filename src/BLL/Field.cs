@@ -55,7 +55,7 @@ namespace garnoTra.BLL
             this.Symbol=oField.Symbol;
             this.UnSigned = oField.UnSigned;
             this.FromDevice = oField.FromDevice;
-            this.Ruler=oField.Ruler; ;
+            this.Ruler=oField.Ruler;
             this.DataLength=oField.DataLength;
             this.Formula=string.Empty;
 

@@ -149,10 +149,6 @@ namespace garnoTra.BLL
 
 		private void DrawItem(Graphics g, Font f, Brush b, RectangleF rect, int nCurItem)
 		{
-			StringFormat oFormat = new StringFormat();
-			oFormat.Alignment = StringAlignment.Near;
-			oFormat.LineAlignment = StringAlignment.Center;
-
 			PointF pt = new PointF(rect.Location.X, rect.Location.Y);
 			RectangleF area;
 			SizeF size;
@@ -163,7 +159,6 @@ namespace garnoTra.BLL
                 CenterText(g, m_View.Items[nCurItem].SubItems[i].Text, f, b, area);
                 pt.X += m_View.Columns[i].Width * 100 / dpiX;
 			}
-			oFormat.Dispose();
 		}
 
 		/// <summary>

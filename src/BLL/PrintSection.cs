@@ -77,9 +77,6 @@ namespace garnoTra.BLL
 			{
 				sSection = string.Format(garnoTra.Properties.Resources.PrintFieldChannel, m_Section.ChannelNo) + sSection;
 			}
-			RectangleF itemRect = new RectangleF(pageBounds.X, pageBounds.Y + fOffsetY,
-				pageBounds.Width,
-				m_printListView.GetHeadHeight(g));
             if (m_nCurPage == 1)
             {
                 SizeF sz = g.MeasureString(sSection, m_fntHeader);

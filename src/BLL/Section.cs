@@ -234,7 +234,6 @@ namespace garnoTra.BLL
             // equals fTime is the closer one.
             for (int i = 0; i < lstRecords.Count; i++)
             {
-                float fOffset = Math.Abs(lstRecords[i].AbstractTime - fTime);
                 if (i < lstRecords.Count - 1)
                 {
                     if ((fTime - lstRecords[i].AbstractTime) >= 0 && (fTime - lstRecords[i + 1].AbstractTime) < 0)

@@ -55,7 +55,7 @@ namespace garnoTra.BLL
                     DisConnect();
                     break;
                 }
-                if ((ConnectionStatus == ConnectStatus.NotConnected))
+                if (ConnectionStatus == ConnectStatus.NotConnected)
                 {
                     if (Connect())
                     {

@@ -199,9 +199,9 @@ namespace garnoTra.Controls
 
 			m_Items.Clear();
 
-			foreach(object oset in oItems)
+			foreach(DeviceListItemSetting oSet in oItems)
 			{
-				DeviceListItem dli = new DeviceListItem((DeviceListItemSetting)oset);
+				DeviceListItem dli = new DeviceListItem(oSet);
 
 				//记录进度指示
 				dli.Device.OnDataArrival += new DataArrival(Device_OnDataArrival);

@@ -239,11 +239,9 @@ namespace garnoTra.Controls
 			Rectangle rct = m_rctHeader;
 			// Besides the header, this draws the status lights and every channel row below it.
 			Brush oBrush = BrushHeaderNormal;
-			Brush oFontBrush = BrushHeaderNormalFont;
 			if(Selected)
 			{
 				oBrush = BrushHeaderSelected;
-				oFontBrush = BrushHeaderSelectedFont;
 			}
 			
 			//填充背景
@@ -476,7 +474,6 @@ namespace garnoTra.Controls
 					// ".00000 ".
 					sfvalue.SetTabStops(0, new Single[]{maxPre - minPre + minPre + 10, g.MeasureString(".00000 ", this.FontFieldStyle).Width});
 
-					string sLine = string.Empty;
 					//画每一个field
 					for(int i=0;i<DeviceSetting.Fields.Length;i++)
 					{

@@ -60,7 +60,7 @@ namespace garnoTra.Dialogs
 				{
 					checkedListBox1.Items.Add(item);
 					// Every listed device starts ticked.
-					checkedListBox1.SetItemChecked(checkedListBox1.Items.Count - 1, value: true);
+					checkedListBox1.SetItemChecked(checkedListBox1.Items.Count - 1, true);
 				}
 			}
 			if (m_lstPorts.Count > 0)
@@ -121,7 +121,7 @@ namespace garnoTra.Dialogs
 
 		private void checkedListBox1_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			btnDetails.Enabled = !(checkedListBox1.SelectedIndex == -1);
+			btnDetails.Enabled = checkedListBox1.SelectedIndex != -1;
 		}
 
 		private void checkedListBox1_ItemCheck(object sender, ItemCheckEventArgs e)

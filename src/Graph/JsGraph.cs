@@ -655,17 +655,16 @@ namespace garnoTra.Graph
                                 strMax = oBiaoZhu.ValueString;
                         }
                         StringFormat strFormat = new StringFormat();
-                        Font FontText;
-						FontText = new Font(SystemFonts.DefaultFont.FontFamily, 10, FontStyle.Regular);
+                        Font oFont = new Font(SystemFonts.DefaultFont.FontFamily, 10, FontStyle.Regular);
 
                         strFormat.Alignment = StringAlignment.Near;
                         strFormat.LineAlignment = StringAlignment.Center;
                         strFormat.SetTabStops(40, new float[]{20, 20});
                         // All labels share the width of the longest text so they line up in one
                         // column.
-                        SizeF oStringSize = g.MeasureString(strMax, FontText, 500, strFormat);
+                        SizeF oStringSize = g.MeasureString(strMax, oFont, 500, strFormat);
                         strFormat.Dispose();
-                        FontText.Dispose();
+                        oFont.Dispose();
 
                         foreach (BiaoZhu oBiaoZhu in liBiaoZhu)
                         {
@@ -708,7 +707,7 @@ namespace garnoTra.Graph
                         {
                             // Keeps only the fractional part, so ".5" is appended rather than
                             // "0.5".
-                            strXTime += (((float)(oSp.Milliseconds) / 1000)).ToString("#0.##").Replace("0.", ".");
+                            strXTime += ((float)oSp.Milliseconds / 1000).ToString("#0.##").Replace("0.", ".");
                         }
 
                         oBiaoZhu.ValueString = strXTime;

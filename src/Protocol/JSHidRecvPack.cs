@@ -143,29 +143,27 @@ namespace garnoTra.Protocol
 
             if (PakType == JsHIDPackTypes.Order)
             {
+                Order = (JsHIDOrders)buffer[2];
+                if (Order == JsHIDOrders.ORDER_STARTBULK)
                 {
-                    Order = (JsHIDOrders)buffer[2];
-                    if (Order == JsHIDOrders.ORDER_STARTBULK)
-                    {
-                        // Multi-byte values use BitConverter and so follow the machine's byte
-                        // order, which is little-endian on .NET Framework for Windows. For
-                        // example, bytes 3..6 = 10 00 00 00 gives a record count of 16.
-                        _RecordCount = BitConverter.ToInt32(buffer, 3);
-                        _TimeValue = BitConverter.ToInt32(buffer, 7);
-                       
-                    }
-                    else if (Order == JsHIDOrders.ORDER_ENDBULK)
-                    {
+                    // Multi-byte values use BitConverter and so follow the machine's byte
+                    // order, which is little-endian on .NET Framework for Windows. For
+                    // example, bytes 3..6 = 10 00 00 00 gives a record count of 16.
+                    _RecordCount = BitConverter.ToInt32(buffer, 3);
+                    _TimeValue = BitConverter.ToInt32(buffer, 7);
+                   
+                }
+                else if (Order == JsHIDOrders.ORDER_ENDBULK)
+                {
 
-                    }
-                    else if (Order == JsHIDOrders.ORDER_NEWSECTION)
-                    {
-                        _TimeValue = BitConverter.ToInt32(buffer, 3);
-                    }
-                    else if (Order == JsHIDOrders.ORDER_TIMEVALUE)
-                    {
-                        _TimeValue = BitConverter.ToInt32(buffer, 3);
-                    }
+                }
+                else if (Order == JsHIDOrders.ORDER_NEWSECTION)
+                {
+                    _TimeValue = BitConverter.ToInt32(buffer, 3);
+                }
+                else if (Order == JsHIDOrders.ORDER_TIMEVALUE)
+                {
+                    _TimeValue = BitConverter.ToInt32(buffer, 3);
                 }
             }
             else if (PakType == JsHIDPackTypes.Data_Offline || PakType == JsHIDPackTypes.Data_Online)
