@@ -32,17 +32,17 @@ namespace garnoTra.BLL
             m_FieldsDevice = new FieldCollection();
             m_FieldsCal = new FieldCollection();
             m_Fileds = new FieldCollection();
-            foreach (Field oFields in fields)
+            foreach (Field oField in fields)
             {
-                m_hashFields.Add(oFields.Name, oFields);
-                m_Fileds.Add(oFields);
-                if (oFields.FromDevice)
+                m_hashFields.Add(oField.Name, oField);
+                m_Fileds.Add(oField);
+                if (oField.FromDevice)
                 {
-                    m_FieldsDevice.Add(oFields);
+                    m_FieldsDevice.Add(oField);
                 }
                 else
                 {
-                    m_FieldsCal.Add(oFields);
+                    m_FieldsCal.Add(oField);
                 }
             }
         }

@@ -9,7 +9,7 @@ namespace garnoTra.BLL
     {
         public const string SectionDevice = "Device";
         public const string SectionComm = "Comm";
-        public const string SectionFiled = "Fileds";
+        public const string SectionField = "Fileds";
 
         //device section 
         public const string KeyChannelCount = "Channels";
@@ -22,12 +22,12 @@ namespace garnoTra.BLL
         public const string KeyStopBit = "StopBit";
         public const string KeyParity = "Parity";
         //Field section ,'{0}' key should looks like 'U1' or 'I2'
-        public const string KeyFiledName = "FieldName";
-        public const string KeyFiledUnit = "Unit";
-        public const string KeyFiledSymbol = "Symbol";
-        public const string KeyFiledFactor = "Factor";
-        public const string KeyFiledOffsetSumm = "OffsetSumm";
-        public const string KeyFiledOffsetValue = "OffsetValue";
+        public const string KeyFieldName = "FieldName";
+        public const string KeyFieldUnit = "Unit";
+        public const string KeyFieldSymbol = "Symbol";
+        public const string KeyFieldFactor = "Factor";
+        public const string KeyFieldOffsetSumm = "OffsetSumm";
+        public const string KeyFieldOffsetValue = "OffsetValue";
 
         string inipath;
         [DllImport("kernel32")]

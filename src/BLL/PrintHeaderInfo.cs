@@ -72,12 +72,12 @@ namespace garnoTra.BLL
             // only after a right-hand field, so each pair shares one row.
             for (int i = 0; i < Fields.Count; i++)
             {
-                float dbl = rect.X;
+                float fLeft = rect.X;
                 if (i % 2 != 0)
                 {
-                    dbl = rect.X + rect.Width / 2;
+                    fLeft = rect.X + rect.Width / 2;
                 }
-                RectangleF rectItem = new RectangleF(dbl, pageBounds.Y + fOffsetY,
+                RectangleF rectItem = new RectangleF(fLeft, pageBounds.Y + fOffsetY,
                                                            rect.Width / 2, GetItemHeight(g));
                 // Draw rect
                 DrawItem(Fields[i], g, rectItem);

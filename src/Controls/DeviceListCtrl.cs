@@ -341,9 +341,9 @@ namespace garnoTra.Controls
 			// Items are laid out top to bottom with a 5 px margin (border 1 + 4). Positions
 			// include AutoScrollPosition, which is zero or negative, so bounds are in client
 			// coordinates, the same as mouse and paint coordinates.
-			int Top = ItemBorder + 4;
-			int nY = Top + AutoScrollPosition.Y;
-			int nX = Top + AutoScrollPosition.X;
+			int nMargin = ItemBorder + 4;
+			int nY = nMargin + AutoScrollPosition.Y;
+			int nX = nMargin + AutoScrollPosition.X;
 			int width = ClientRectangle.Width;
 
 			//至少桢率不能小于nMinHeight
@@ -364,14 +364,14 @@ namespace garnoTra.Controls
 				// MeasureItem also stores the row height in the item for drawing and hit testing.
 				int nHeight = ItemHeadHeight + nChannelCount*m_Items[i].MeasureItem(Handle,ClientRectangle.Width).Height;
 
-				m_Items[i].Bounds = new Rectangle(nX,nY,width - Top*2,nHeight);
+				m_Items[i].Bounds = new Rectangle(nX,nY,width - nMargin*2,nHeight);
 				// The next item starts after an 8 px gap (margin 5 + 3).
-				nY = nY+nHeight+Top+3;
+				nY = nY+nHeight+nMargin+3;
 			}
 
 			// The scroll offset is added back so the size is the full content height, not the
 			// visible part.
-			AutoScrollMinSize = new Size(width-Top*2,nY-AutoScrollPosition.Y);
+			AutoScrollMinSize = new Size(width-nMargin*2,nY-AutoScrollPosition.Y);
 		}
 
 		private DeviceHitTestCode HitTest(Point pt)

@@ -479,8 +479,8 @@ namespace garnoTra.Controls
 					{
 						// Field i goes to column i % cols, row i / cols. For example, 5 fields in
 						// 2 columns fill rows 0, 0, 1, 1, 2.
-						int n = i%DeviceSetting.Style.ColumnCount;
-						int m = i/DeviceSetting.Style.ColumnCount;
+						int nCol = i%DeviceSetting.Style.ColumnCount;
+						int nRow = i/DeviceSetting.Style.ColumnCount;
 						
 						//得到field
 						Field oField = DeviceSetting.Config.FieldConfiguration[DeviceSetting.Fields[i]];
@@ -501,7 +501,7 @@ namespace garnoTra.Controls
                         }
 
 						float height = (int)g.MeasureString(s, FontFieldStyle).Height + 5;
-						g.DrawString(s,FontFieldStyle,BrushBmpFont,nFieldLefts[n],rct1.Y+m*height + 5,sfvalue);
+						g.DrawString(s,FontFieldStyle,BrushBmpFont,nFieldLefts[nCol],rct1.Y+nRow*height + 5,sfvalue);
 					}
 					sfvalue.Dispose();
 					g.TextRenderingHint = old;

@@ -111,7 +111,7 @@ namespace garnoTra.Controls
             {
                 // Removal works with a new delegate because delegates compare equal by target and
                 // method.
-                _Section.OnDataArrival -= new DataArrival(m_Doc_OnDataArrival);
+                _Section.OnDataArrival -= new DataArrival(oSection_OnDataArrival);
                 _Section.SelectedIndexChanged -=new EventHandler(oSection_SelectedIndexChanged);
             }
         }
@@ -143,7 +143,7 @@ namespace garnoTra.Controls
 
         private void BindSection(Section oSection)
         {
-            oSection.OnDataArrival += new DataArrival(m_Doc_OnDataArrival);
+            oSection.OnDataArrival += new DataArrival(oSection_OnDataArrival);
             oSection.SelectedIndexChanged += new EventHandler(oSection_SelectedIndexChanged);
         }
 
@@ -182,14 +182,14 @@ namespace garnoTra.Controls
 
         #endregion
 
-        private void m_Doc_OnDataArrival(object sender, DeviceRecordEventArgs e)
+        private void oSection_OnDataArrival(object sender, DeviceRecordEventArgs e)
         {
             // Records for BatchBegin are not shown.
             if (e.m_Device.Mode != DeviceModes.BatchBegin)
             {
                 if (this.InvokeRequired)
                 {
-                    DataArrival d = new DataArrival(m_Doc_OnDataArrival);
+                    DataArrival d = new DataArrival(oSection_OnDataArrival);
                     this.Invoke(d, new object[] { sender, e });
                 }
                 else

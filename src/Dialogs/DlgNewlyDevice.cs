@@ -47,18 +47,18 @@ namespace garnoTra.Dialogs
 		private void Bind()
 		{
 			checkedListBox1.Items.Clear();
-			foreach (JSHIDPort item in m_lstPorts)
+			foreach (JSHIDPort oPort in m_lstPorts)
 			{
 				// Looked up first by the garnoTra.Device name, then in the device folder under the
 				// startup path. Ports with neither are not listed.
-				DeviceConfig deviceConfig = DeviceConfig.FromFile("garnoTra.Device." + item.DeviceName + ".xml");
-				if (deviceConfig == null)
+				DeviceConfig oConfig = DeviceConfig.FromFile("garnoTra.Device." + oPort.DeviceName + ".xml");
+				if (oConfig == null)
 				{
-					deviceConfig = DeviceConfig.FromFile(Application.StartupPath + "\\device\\" + item.DeviceName + ".xml");
+					oConfig = DeviceConfig.FromFile(Application.StartupPath + "\\device\\" + oPort.DeviceName + ".xml");
 				}
-				if (deviceConfig != null)
+				if (oConfig != null)
 				{
-					checkedListBox1.Items.Add(item);
+					checkedListBox1.Items.Add(oPort);
 					// Every listed device starts ticked.
 					checkedListBox1.SetItemChecked(checkedListBox1.Items.Count - 1, true);
 				}
@@ -87,36 +87,36 @@ namespace garnoTra.Dialogs
 
 		private void btnDetails_Click(object sender, EventArgs e)
 		{
-			JSHIDPort jSHIDPort = checkedListBox1.SelectedItem as JSHIDPort;
-			if (jSHIDPort == null)
+			JSHIDPort oPort = checkedListBox1.SelectedItem as JSHIDPort;
+			if (oPort == null)
 			{
 				return;
 			}
-			DlgDeviceInfo dlgDeviceInfo = new DlgDeviceInfo();
-			dlgDeviceInfo.SerialNumber = jSHIDPort.SerialNumber;
-			dlgDeviceInfo.Description = jSHIDPort.DeviceDesc;
-			DeviceConfig deviceConfig = DeviceConfig.FromFile("garnoTra.Device." + jSHIDPort.DeviceName + ".xml");
-			if (deviceConfig == null)
+			DlgDeviceInfo oDlg = new DlgDeviceInfo();
+			oDlg.SerialNumber = oPort.SerialNumber;
+			oDlg.Description = oPort.DeviceDesc;
+			DeviceConfig oConfig = DeviceConfig.FromFile("garnoTra.Device." + oPort.DeviceName + ".xml");
+			if (oConfig == null)
 			{
-				deviceConfig = DeviceConfig.FromFile(Application.StartupPath + "\\device\\" + jSHIDPort.DeviceName + ".xml");
-				if (deviceConfig == null)
+				oConfig = DeviceConfig.FromFile(Application.StartupPath + "\\device\\" + oPort.DeviceName + ".xml");
+				if (oConfig == null)
 				{
 					// No details are shown without a configuration.
-					dlgDeviceInfo.Dispose();
+					oDlg.Dispose();
 					return;
 				}
 				// The picture is taken from wherever the configuration was found.
-				dlgDeviceInfo.PictureName = Application.StartupPath + "\\device\\" + deviceConfig.PicPath;
+				oDlg.PictureName = Application.StartupPath + "\\device\\" + oConfig.PicPath;
 			}
 			else
 			{
-				dlgDeviceInfo.PictureNameByRes = "garnoTra.Device." + deviceConfig.PicPath;
+				oDlg.PictureNameByRes = "garnoTra.Device." + oConfig.PicPath;
 			}
-			dlgDeviceInfo.DeviceName = deviceConfig.Name;
+			oDlg.DeviceName = oConfig.Name;
 			// Replaces the port's own description set above.
-			dlgDeviceInfo.Description = deviceConfig.Description;
-			dlgDeviceInfo.ShowDialog(this);
-			dlgDeviceInfo.Dispose();
+			oDlg.Description = oConfig.Description;
+			oDlg.ShowDialog(this);
+			oDlg.Dispose();
 		}
 
 		private void checkedListBox1_SelectedIndexChanged(object sender, EventArgs e)
@@ -137,9 +137,9 @@ namespace garnoTra.Dialogs
 			m_lstPorts.Clear();
 			if (checkedListBox1.CheckedItems.Count != 0)
 			{
-				foreach (JSHIDPort checkedItem in checkedListBox1.CheckedItems)
+				foreach (JSHIDPort oPort in checkedListBox1.CheckedItems)
 				{
-					m_lstPorts.Add(checkedItem);
+					m_lstPorts.Add(oPort);
 				}
 				base.DialogResult = DialogResult.OK;
 			}

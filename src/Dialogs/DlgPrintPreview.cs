@@ -60,7 +60,7 @@ namespace garnoTra.Dialogs {
             }
         }
 
-        float m_nOffsetY;
+        float m_fOffsetY;
         int m_curSection = 0;
         int m_PageCount;
         private void printDocument1_PrintPage(object sender, PrintPageEventArgs e) {
@@ -72,13 +72,13 @@ namespace garnoTra.Dialogs {
             if (m_CurPage == 1) {
                 // The header is drawn only on page 1. The extra 10 leaves a 0.1 inch gap before
                 // the first section.
-                m_printHeader.Print(e.Graphics, e.MarginBounds, ref m_nOffsetY, out hasMorePages);
-                m_nOffsetY += 10;
+                m_printHeader.Print(e.Graphics, e.MarginBounds, ref m_fOffsetY, out hasMorePages);
+                m_fOffsetY += 10;
             }
             while (true) {
-                // m_nOffsetY carries the vertical position between sections and pages, so a
+                // m_fOffsetY carries the vertical position between sections and pages, so a
                 // section continues where the previous one stopped.
-                m_lstPrintSections[m_curSection].Print(e.Graphics, e.MarginBounds, chkPrintGraph.Checked, chkPrintGrid.Checked, ref m_nOffsetY, out hasMorePages);
+                m_lstPrintSections[m_curSection].Print(e.Graphics, e.MarginBounds, chkPrintGraph.Checked, chkPrintGrid.Checked, ref m_fOffsetY, out hasMorePages);
                 if (hasMorePages) break;
                 // Index 1 is the all-sections mode: when a section finishes with room left, the
                 // next one follows on the same page. Index 0 prints only the selected section.
@@ -90,7 +90,7 @@ namespace garnoTra.Dialogs {
             // A set flag means this page is used up: the next page starts at the top margin, and
             // HasMorePages is requested. Otherwise HasMorePages stays false and the document ends.
             if (hasMorePages) {
-                m_nOffsetY = 0;
+                m_fOffsetY = 0;
                 e.HasMorePages = hasMorePages;
             } 
             // m_CurPage is bumped only after the footer, so the footer shows this page's own
@@ -135,7 +135,7 @@ namespace garnoTra.Dialogs {
         /// Shared by all fixed zoom items. Each Tag holds the factor as text, e.g. "1.5" gives
         /// 150%.
         /// </summary>
-        private void mruZoom300_Click(object sender, EventArgs e) {
+        private void mruZoom_Click(object sender, EventArgs e) {
             m_bAutoZoom = false;
             printPreviewControl1.AutoZoom = false;
 
@@ -198,7 +198,7 @@ namespace garnoTra.Dialogs {
         // 复位各个打印对象的数据
         void Reset()
         {
-            m_nOffsetY = 0;
+            m_fOffsetY = 0;
             m_CurPage = 1;
             for (int i = 0; i < m_lstPrintSections.Count; i++) {
                 m_lstPrintSections[i].Reset();
@@ -490,49 +490,49 @@ namespace garnoTra.Dialogs {
             this.mruZoom300.Name = "mruZoom300";
             resources.ApplyResources(this.mruZoom300, "mruZoom300");
             this.mruZoom300.Tag = "3.0";
-            this.mruZoom300.Click += new EventHandler(this.mruZoom300_Click);
+            this.mruZoom300.Click += new EventHandler(this.mruZoom_Click);
             // 
             // mruZoom200
             // 
             this.mruZoom200.Name = "mruZoom200";
             resources.ApplyResources(this.mruZoom200, "mruZoom200");
             this.mruZoom200.Tag = "2.0";
-            this.mruZoom200.Click += new EventHandler(this.mruZoom300_Click);
+            this.mruZoom200.Click += new EventHandler(this.mruZoom_Click);
             // 
             // mruZoom150
             // 
             this.mruZoom150.Name = "mruZoom150";
             resources.ApplyResources(this.mruZoom150, "mruZoom150");
             this.mruZoom150.Tag = "1.5";
-            this.mruZoom150.Click += new EventHandler(this.mruZoom300_Click);
+            this.mruZoom150.Click += new EventHandler(this.mruZoom_Click);
             // 
             // mruZoom100
             // 
             this.mruZoom100.Name = "mruZoom100";
             resources.ApplyResources(this.mruZoom100, "mruZoom100");
             this.mruZoom100.Tag = "1.0";
-            this.mruZoom100.Click += new EventHandler(this.mruZoom300_Click);
+            this.mruZoom100.Click += new EventHandler(this.mruZoom_Click);
             // 
             // mruZoom75
             // 
             this.mruZoom75.Name = "mruZoom75";
             resources.ApplyResources(this.mruZoom75, "mruZoom75");
             this.mruZoom75.Tag = "0.75";
-            this.mruZoom75.Click += new EventHandler(this.mruZoom300_Click);
+            this.mruZoom75.Click += new EventHandler(this.mruZoom_Click);
             // 
             // mruZoom50
             // 
             this.mruZoom50.Name = "mruZoom50";
             resources.ApplyResources(this.mruZoom50, "mruZoom50");
             this.mruZoom50.Tag = "0.5";
-            this.mruZoom50.Click += new EventHandler(this.mruZoom300_Click);
+            this.mruZoom50.Click += new EventHandler(this.mruZoom_Click);
             // 
             // mruZoom25
             // 
             this.mruZoom25.Name = "mruZoom25";
             resources.ApplyResources(this.mruZoom25, "mruZoom25");
             this.mruZoom25.Tag = "0.25";
-            this.mruZoom25.Click += new EventHandler(this.mruZoom300_Click);
+            this.mruZoom25.Click += new EventHandler(this.mruZoom_Click);
             // 
             // toolStripSeparator4
             // 

@@ -85,7 +85,7 @@ namespace garnoTra.Graph
         {
             lock (this)
             {
-                garnoTra.BLL.DeviceDocument document = oChannel.Document;
+                DeviceDocument oDoc = oChannel.Document;
 
                 m_Rulers.Clear();
                 m_SelectedRulerIndex = 0;
@@ -94,16 +94,16 @@ namespace garnoTra.Graph
                 Reset();
                 for (int i = 0; i < oChannel.Document.Fields.Count; i++)
                 {
-                    if (!m_HashRulers.Contains(document.Fields[i].RulerName))
+                    if (!m_HashRulers.Contains(oDoc.Fields[i].RulerName))
                     {
-                        Ruler oRuler = new Ruler(document.Fields[i].RulerName, document.Fields[i], m_Ctrl);
+                        Ruler oRuler = new Ruler(oDoc.Fields[i].RulerName, oDoc.Fields[i], m_Ctrl);
                         m_Rulers.Add(oRuler);
-                        m_HashRulers.Add(document.Fields[i].RulerName, oRuler);
+                        m_HashRulers.Add(oDoc.Fields[i].RulerName, oRuler);
                         oRuler.Visible = oRuler.m_Field.Style.IsShow;
 
                     }
-                    (m_HashRulers[document.Fields[i].RulerName] as Ruler).BindingFields.Add(document.Fields[i]);
-                    Lines.Add(new GraphFieldLine(document.Fields[i], m_HashRulers[document.Fields[i].RulerName] as Ruler));
+                    (m_HashRulers[oDoc.Fields[i].RulerName] as Ruler).BindingFields.Add(oDoc.Fields[i]);
+                    Lines.Add(new GraphFieldLine(oDoc.Fields[i], m_HashRulers[oDoc.Fields[i].RulerName] as Ruler));
                 }
                 // Starts on the newest section, which holds the live recording.
                 if (oChannel.Sections.Count > 0)
