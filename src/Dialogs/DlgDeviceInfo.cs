@@ -122,14 +122,14 @@ namespace garnoTra.Dialogs
 			btnClose.TabIndex = 0;
 			AcceptButton = btnClose;
 			CancelButton = btnClose;
-			base.ClientSize = new Size(492, 219);
-			base.Controls.AddRange(new Control[] { picDevice, lblName, tbName, lblSerial, tbSerial, lblDescription, tbDescription, btnClose });
-			base.FormBorderStyle = FormBorderStyle.FixedDialog;
-			base.MaximizeBox = false;
-			base.MinimizeBox = false;
-			base.ShowInTaskbar = false;
-			base.StartPosition = FormStartPosition.CenterParent;
-			base.Name = "DlgDeviceInfo";
+			ClientSize = new Size(492, 219);
+			Controls.AddRange(new Control[] { picDevice, lblName, tbName, lblSerial, tbSerial, lblDescription, tbDescription, btnClose });
+			FormBorderStyle = FormBorderStyle.FixedDialog;
+			MaximizeBox = false;
+			MinimizeBox = false;
+			ShowInTaskbar = false;
+			StartPosition = FormStartPosition.CenterParent;
+			Name = "DlgDeviceInfo";
 			Text = "Device details";
 			ResumeLayout(false);
 		}

@@ -141,7 +141,7 @@ namespace garnoTra.Dialogs
 				{
 					m_lstPorts.Add(oPort);
 				}
-				base.DialogResult = DialogResult.OK;
+				DialogResult = DialogResult.OK;
 			}
 		}
 
@@ -188,17 +188,17 @@ namespace garnoTra.Dialogs
 			checkedListBox1.MouseClick += new MouseEventHandler(checkedListBox1_MouseClick);
 			AcceptButton = btnOK;
 			resources.ApplyResources(this, "$this");
-			base.AutoScaleMode = AutoScaleMode.Font;
+			AutoScaleMode = AutoScaleMode.Font;
 			CancelButton = btnCancel;
-			base.Controls.Add(checkedListBox1);
-			base.Controls.Add(btnDetails);
-			base.Controls.Add(btnCancel);
-			base.Controls.Add(btnOK);
-			base.FormBorderStyle = FormBorderStyle.FixedDialog;
-			base.MaximizeBox = false;
-			base.MinimizeBox = false;
-			base.Name = "DlgNewlyDevice";
-			base.Load += new EventHandler(DlgNewlyDevice_Load);
+			Controls.Add(checkedListBox1);
+			Controls.Add(btnDetails);
+			Controls.Add(btnCancel);
+			Controls.Add(btnOK);
+			FormBorderStyle = FormBorderStyle.FixedDialog;
+			MaximizeBox = false;
+			MinimizeBox = false;
+			Name = "DlgNewlyDevice";
+			Load += new EventHandler(DlgNewlyDevice_Load);
 			ResumeLayout(false);
 		}
 	}
